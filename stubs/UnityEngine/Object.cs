@@ -1,0 +1,416 @@
+// Stand-in for the Unity engine (UnityEngine): Object, GameObject, Component, Behaviour, MonoBehaviour, Transform, RectTransform and the field attributes.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class SerializeField : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class HideInInspector : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		public RequireComponent(Type type) { }
+	}
+
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
+	public class Object
+	{
+		private string m_strName = "";
+		internal bool m_bDestroyed;
+
+		public virtual string name { get { return m_strName; } set { m_strName = value; } }
+
+		internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_bDestroyed; }
+
+		// A destroyed object compares equal to null, as in the engine.
+		public static bool operator ==(Object a, Object b)
+		{
+			bool bNullA = IsNull(a), bNullB = IsNull(b);
+			if (bNullA || bNullB)
+				return bNullA && bNullB;
+			return ReferenceEquals(a, b);
+		}
+		public static bool operator !=(Object a, Object b) { return !(a == b); }
+		public static implicit operator bool(Object o) { return !IsNull(o); }
+
+		public override bool Equals(object other)
+		{
+			if (other == null)
+				return m_bDestroyed;
+			Object o = other as Object;
+			return !ReferenceEquals(o, null) && this == o;
+		}
+		public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
+		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
+
+		public static Object Instantiate(Object original) { return Engine.Instantiate(original, null, false, false, Vector3.zero); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Instantiate(original, null, false, true, position); }
+		public static Object Instantiate(Object original, Transform parent) { return Engine.Instantiate(original, parent, false, false, Vector3.zero); }
+		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Engine.Instantiate(original, parent, instantiateInWorldSpace, false, Vector3.zero); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
+		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
+
+		public static void Destroy(Object obj) { Destroy(obj, 0f); }
+		public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
+		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
+		public static void DontDestroyOnLoad(Object target) { Engine.DontDestroyOnLoad(target); }
+
+		public static Object FindObjectOfType(Type type) { return Engine.FindObjectOfType(type); }
+		public static T FindObjectOfType<T>() where T : Object { return (T)Engine.FindObjectOfType(typeof(T)); }
+		public static Object[] FindObjectsOfType(Type type) { return Engine.FindObjectsOfType(type).ToArray(); }
+		public static T[] FindObjectsOfType<T>() where T : Object { return Engine.FindObjectsOfType(typeof(T)).ConvertAll(o => (T)o).ToArray(); }
+	}
+
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> m_listComponent = new List<Component>();
+		internal Transform m_transform;
+		internal bool m_bActive = true;
+		internal bool m_bTemplate;
+		internal bool m_bKeep;
+
+		private string m_strTag = "Untagged";
+
+		public string tag { get { return m_strTag; } set { m_strTag = value; } }
+		public int layer { get; set; }
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name) : this(name, false) { }
+		public GameObject(string name, params Type[] components) : this(name, false)
+		{
+			foreach (Type type in components)
+				AddComponent(type);
+		}
+
+		internal GameObject(string name, bool bRect)
+		{
+			this.name = name;
+			Attach(bRect ? new RectTransform() : new Transform());
+			Engine.Register(this);
+		}
+
+		public Transform transform { get { return m_transform; } }
+		public GameObject gameObject { get { return this; } }
+		public bool activeSelf { get { return m_bActive; } }
+		public bool activeInHierarchy { get { return !m_bDestroyed && Engine.ActiveInHierarchy(this); } }
+
+		public void SetActive(bool value)
+		{
+			if (m_bActive == value)
+				return;
+			m_bActive = value;
+			Engine.SyncTree(this);
+		}
+
+		public bool CompareTag(string strTag) { return tag == strTag; }
+
+		internal void Attach(Component c)
+		{
+			c.m_gameObject = this;
+			if (c is Transform)
+			{
+				m_transform = (Transform)c;
+				m_listComponent.Insert(0, c);
+			}
+			else
+				m_listComponent.Add(c);
+		}
+
+		// UI components live on a RectTransform: adding one turns the plain Transform into one.
+		internal void EnsureRectTransform()
+		{
+			if (m_transform is RectTransform)
+				return;
+			Transform old = m_transform;
+			RectTransform rect = new RectTransform();
+			rect.m_gameObject = this;
+			rect.CopyFrom(old);
+			m_listComponent[0] = rect;
+			m_transform = rect;
+			old.m_bDestroyed = true;
+		}
+
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+
+		public Component AddComponent(Type type)
+		{
+			if (typeof(Transform).IsAssignableFrom(type))
+			{
+				if (type == typeof(RectTransform))
+					EnsureRectTransform();
+				return m_transform;
+			}
+			if (type.Namespace == "UnityEngine.UI")
+				EnsureRectTransform();
+			Component c = (Component)Activator.CreateInstance(type, true);
+			Attach(c);
+			if (c is MonoBehaviour)
+				Engine.SyncBehaviour((MonoBehaviour)c);
+			return c;
+		}
+
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in m_listComponent)
+				if (type.IsInstanceOfType(c))
+					return c;
+			return null;
+		}
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+
+		public T[] GetComponents<T>()
+		{
+			List<T> list = new List<T>();
+			foreach (Component c in m_listComponent)
+				if (c is T)
+					list.Add((T)(object)c);
+			return list.ToArray();
+		}
+
+		public Component GetComponentInChildren(Type type, bool includeInactive = false)
+		{
+			if (!includeInactive && !Engine.ActiveInHierarchy(this))
+				return null;
+			Component self = GetComponent(type);
+			if (self != null)
+				return self;
+			foreach (Transform child in m_transform.m_listChild)
+			{
+				Component c = child.gameObject.GetComponentInChildren(type, includeInactive);
+				if (c != null)
+					return c;
+			}
+			return null;
+		}
+		public T GetComponentInChildren<T>(bool includeInactive = false) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		{
+			List<T> list = new List<T>();
+			CollectInChildren(list, includeInactive);
+			return list.ToArray();
+		}
+
+		private void CollectInChildren<T>(List<T> list, bool includeInactive)
+		{
+			if (!includeInactive && !Engine.ActiveInHierarchy(this))
+				return;
+			list.AddRange(GetComponents<T>());
+			foreach (Transform child in m_transform.m_listChild)
+				child.gameObject.CollectInChildren(list, includeInactive);
+		}
+
+		public T GetComponentInParent<T>()
+		{
+			for (Transform t = m_transform; t != null; t = t.m_parent)
+			{
+				object c = t.gameObject.GetComponent(typeof(T));
+				if (c != null)
+					return (T)c;
+			}
+			return default(T);
+		}
+
+		public void SendMessage(string methodName) { Engine.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value) { Engine.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options) { Engine.SendMessage(this, methodName, value, true, options); }
+	}
+
+	public class Component : Object
+	{
+		internal GameObject m_gameObject;
+
+		public GameObject gameObject { get { return m_gameObject; } }
+		public Transform transform { get { return m_gameObject == null ? null : m_gameObject.transform; } }
+		public override string name
+		{
+			get { return m_gameObject == null ? base.name : m_gameObject.name; }
+			set { if (m_gameObject == null) base.name = value; else m_gameObject.name = value; }
+		}
+		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
+
+		// Shortcuts of the older engine.
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+
+		public bool CompareTag(string strTag) { return m_gameObject.tag == strTag; }
+		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
+		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
+		public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
+		public T GetComponentInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
+		public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
+		public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
+		public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
+	}
+
+	public class Behaviour : Component
+	{
+		[SerializeField] private bool m_Enabled = true;
+
+		public bool enabled
+		{
+			get { return m_Enabled; }
+			set
+			{
+				if (m_Enabled == value)
+					return;
+				m_Enabled = value;
+				if (this is MonoBehaviour && m_gameObject != null)
+					Engine.SyncBehaviour((MonoBehaviour)this);
+			}
+		}
+
+		public bool isActiveAndEnabled { get { return m_Enabled && m_gameObject != null && m_gameObject.activeInHierarchy; } }
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		internal bool m_bAwoken;
+		internal bool m_bOnEnabled;
+		internal bool m_bStarted;
+
+		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
+		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(this, routine, null); }
+		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, null, routine); }
+		public void StopAllCoroutines() { Engine.StopCoroutine(this, null, null); }
+
+		public static void print(object message) { Debug.Log(message); }
+	}
+
+	public class Transform : Component, IEnumerable
+	{
+		[SerializeField] private Vector3 m_LocalPosition = Vector3.zero;
+		[SerializeField] private Quaternion m_LocalRotation = Quaternion.identity;
+		[SerializeField] private Vector3 m_LocalScale = Vector3.one;
+		internal Transform m_parent;
+		internal readonly List<Transform> m_listChild = new List<Transform>();
+
+		internal void CopyFrom(Transform t)
+		{
+			m_LocalPosition = t.m_LocalPosition;
+			m_LocalRotation = t.m_LocalRotation;
+			m_LocalScale = t.m_LocalScale;
+			m_parent = t.m_parent;
+			if (m_parent != null)
+				m_parent.m_listChild[m_parent.m_listChild.IndexOf(t)] = this;
+			m_listChild.AddRange(t.m_listChild);
+			foreach (Transform child in m_listChild)
+				child.m_parent = this;
+		}
+
+		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
+		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
+		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
+		public Quaternion rotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
+
+		// World position = parent's world position + parent's world scale * local position (no rotation).
+		public Vector3 position
+		{
+			get { return m_parent == null ? m_LocalPosition : m_parent.position + Vector3.Scale(m_parent.lossyScale, m_LocalPosition); }
+			set { m_LocalPosition = m_parent == null ? value : Divide(value - m_parent.position, m_parent.lossyScale); }
+		}
+
+		public Vector3 lossyScale
+		{
+			get { return m_parent == null ? m_LocalScale : Vector3.Scale(m_parent.lossyScale, m_LocalScale); }
+		}
+
+		private static Vector3 Divide(Vector3 a, Vector3 b)
+		{
+			return new Vector3(b.x == 0f ? 0f : a.x / b.x, b.y == 0f ? 0f : a.y / b.y, b.z == 0f ? 0f : a.z / b.z);
+		}
+
+		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
+		public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
+
+		public void SetParent(Transform p) { SetParent(p, true); }
+
+		public void SetParent(Transform p, bool worldPositionStays)
+		{
+			SetParentRaw(p, worldPositionStays);
+			Engine.SyncTree(gameObject);
+		}
+
+		internal void SetParentRaw(Transform p, bool worldPositionStays)
+		{
+			for (Transform t = p; t != null; t = t.m_parent)
+				if (t == this)
+				{
+					Debug.LogError("Transform.SetParent: " + name + " can't be a child of itself or of its children");
+					return;
+				}
+			Vector3 vecPosition = position;
+			Vector3 vecScale = lossyScale;
+			if (m_parent != null)
+				m_parent.m_listChild.Remove(this);
+			m_parent = p;
+			if (p != null)
+				p.m_listChild.Add(this);
+			if (worldPositionStays)
+			{
+				position = vecPosition;
+				m_LocalScale = p == null ? vecScale : Divide(vecScale, p.lossyScale);
+			}
+		}
+
+		public int childCount { get { return m_listChild.Count; } }
+		public Transform GetChild(int index) { return m_listChild[index]; }
+
+		public Transform Find(string n)
+		{
+			Transform t = this;
+			foreach (string part in n.Split('/'))
+			{
+				t = t.m_listChild.Find(c => c.name == part);
+				if (t == null)
+					return null;
+			}
+			return t;
+		}
+
+		public bool IsChildOf(Transform p)
+		{
+			for (Transform t = this; t != null; t = t.m_parent)
+				if (t == p)
+					return true;
+			return false;
+		}
+
+		public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_listChild.IndexOf(this); }
+		public void SetSiblingIndex(int index)
+		{
+			if (m_parent == null)
+				return;
+			m_parent.m_listChild.Remove(this);
+			m_parent.m_listChild.Insert(Math.Max(0, Math.Min(index, m_parent.m_listChild.Count)), this);
+		}
+		public void SetAsFirstSibling() { SetSiblingIndex(0); }
+		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
+
+		public IEnumerator GetEnumerator() { return new List<Transform>(m_listChild).GetEnumerator(); }
+	}
+
+	public sealed class RectTransform : Transform
+	{
+		[SerializeField] private Vector2 m_SizeDelta = new Vector2(100f, 100f);
+		[SerializeField] private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
+
+		public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
+		public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
+		// Anchors are not simulated: the anchored position is the local position.
+		public Vector2 anchoredPosition
+		{
+			get { return localPosition; }
+			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
+		}
+		public Rect rect { get { return new Rect(-m_SizeDelta.x * m_Pivot.x, -m_SizeDelta.y * m_Pivot.y, m_SizeDelta.x, m_SizeDelta.y); } }
+	}
+}
