@@ -553,10 +553,13 @@ public class CGameManager : MonoBehaviour {
         CAnalyticsManager.Instance.SetEventData(CAnalyticsManager.gamePlay, string.Format("townLevel_{0}", m_nTownLevel));
         CAnalyticsManager.Instance.UpdateEventData(CAnalyticsManager.gamePlay);
         
-        // Only top scores get a screenshot. CaptureImage also shows the game over dialog, so
-        // ShowGameOver runs only on this path.
+        // Only top scores get a screenshot. CaptureImage also shows the game over dialog; other
+        // scores show it without a picture.
         if(CHistoryManager.Instance.IsTopScore(m_nTotalScore)){
             StartCoroutine(CaptureImage(m_nTotalScore));
+        }
+        else {
+            ShowGameOver(null);
         }
     }
 
