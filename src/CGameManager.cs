@@ -2852,6 +2852,7 @@ public class CGameManager : MonoBehaviour {
 			m_objTutorial.transform.localPosition = new Vector3(0f, -67f, 0f);
 			m_objTutorial.transform.localScale = new Vector3(1f, 1f, 1f);
 		}
+		m_objTutorial.SetActive(true);
 		m_objTutorial.GetComponent<CTutorialAnimator>().SetTutorialLevel(m_nPlayCount);
 	}
 
