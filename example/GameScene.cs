@@ -317,6 +317,7 @@ namespace Example
 			clsInfo.m_uiImageHintBlock2 = ImageAt("HintBlock2", info, null, -50.0f, 381.0f);
 			clsInfo.m_uiImageHintBlock3 = ImageAt("HintBlock3", info, null, 200.0f, 381.0f);
 			clsInfo.m_uiTextHint = TextAt("TutorialHint", info, 75.0f, 381.0f);
+			clsInfo.m_uiTextHint.text = "+   =";
 			info.SetActive(false);
 			clsTutorial.m_objTutorialInfo = info;
 			return root;

@@ -13,11 +13,7 @@ public class CBilling : CSingleton<CBilling> {
 	private string[] m_arrPrice = { "$0.99", "$0.99" };
 
 	public string GetPriceString(string strProductId) {
-		int nIndex = System.Array.IndexOf(m_arrProductId, strProductId);
-		if(nIndex < 0) {
-			return string.Empty;
-		}
-		return m_arrPrice[nIndex];
+		return m_arrPrice[System.Array.IndexOf(m_arrProductId, strProductId)];
 	}
 
 	public void RequestForBillingProducts(RequestCallback callback) {

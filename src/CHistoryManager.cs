@@ -34,9 +34,6 @@ public class CHistoryManager : CSingleton<CHistoryManager> {
 		int nCount = PlayerPrefs.GetInt("HistoryCount");
 		for(int i = 0 ; i < nCount ; i++) {
 			string[] arrField = PlayerPrefs.GetString(string.Format("History_{0}", i)).Split(new char[] { '|' }, 4);
-			if(arrField.Length < 4) {
-				continue;
-			}
 			listHistory.Add(new History(int.Parse(arrField[0]), int.Parse(arrField[1]), arrField[3], int.Parse(arrField[2])));
 		}
 		return listHistory;
