@@ -183,7 +183,6 @@ namespace UnityEngine
 		private class Store
 		{
 			public Dictionary<string, int> Ints { get; set; } = new Dictionary<string, int>();
-			public Dictionary<string, float> Floats { get; set; } = new Dictionary<string, float>();
 			public Dictionary<string, string> Strings { get; set; } = new Dictionary<string, string>();
 		}
 
@@ -215,7 +214,6 @@ namespace UnityEngine
 		private static void RemoveKey(string key)
 		{
 			Data.Ints.Remove(key);
-			Data.Floats.Remove(key);
 			Data.Strings.Remove(key);
 		}
 
@@ -231,18 +229,6 @@ namespace UnityEngine
 			Write();
 		}
 
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			float v;
-			return Data.Floats.TryGetValue(key, out v) ? v : defaultValue;
-		}
-		public static void SetFloat(string key, float value)
-		{
-			RemoveKey(key);
-			Data.Floats[key] = value;
-			Write();
-		}
-
 		public static string GetString(string key, string defaultValue = "")
 		{
 			string v;
@@ -255,10 +241,7 @@ namespace UnityEngine
 			Write();
 		}
 
-		public static bool HasKey(string key) { return Data.Ints.ContainsKey(key) || Data.Floats.ContainsKey(key) || Data.Strings.ContainsKey(key); }
 		public static void DeleteKey(string key) { RemoveKey(key); Write(); }
-		public static void DeleteAll() { s_store = new Store(); Write(); }
-		public static void Save() { Write(); }
 	}
 
 	public class TextAsset : Object
@@ -266,7 +249,6 @@ namespace UnityEngine
 		private readonly byte[] m_bytes;
 		internal TextAsset(string name, byte[] bytes) { this.name = name; m_bytes = bytes; }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(m_bytes); } }
-		public byte[] bytes { get { return m_bytes; } }
 	}
 
 	public static class Resources
