@@ -72,25 +72,31 @@ public abstract class GameTest : IDisposable
 	}
 
 	// The game's singletons and caches, and the stand-ins' test settings, start as in a new process.
+	// A type initializer runs once per process (invoking it again does nothing), so the first values
+	// of the static fields are kept from the first call and put back each time.
+	static Dictionary<FieldInfo, object> s_dicInitial;
+
 	static void ResetStatics()
 	{
-		List<Type> listType = new List<Type>();
-		foreach (Type type in typeof(CGameManager).Assembly.GetTypes())
+		if (s_dicInitial == null)
 		{
-			if (type.IsGenericTypeDefinition)
-				continue;
-			listType.Add(type);
-			if (type.BaseType != null && type.BaseType.IsGenericType && type.BaseType.Assembly == type.Assembly)
-				listType.Add(type.BaseType);
+			s_dicInitial = new Dictionary<FieldInfo, object>();
+			List<Type> listType = new List<Type>();
+			foreach (Type type in typeof(CGameManager).Assembly.GetTypes())
+			{
+				if (type.IsGenericTypeDefinition)
+					continue;
+				listType.Add(type);
+				if (type.BaseType != null && type.BaseType.IsGenericType && type.BaseType.Assembly == type.Assembly)
+					listType.Add(type.BaseType);
+			}
+			foreach (Type type in listType)
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!field.IsLiteral && !field.IsInitOnly)
+						s_dicInitial[field] = field.GetValue(null);
 		}
-		foreach (Type type in listType)
-		{
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if (!field.IsLiteral && !field.IsInitOnly)
-					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-			if (type.TypeInitializer != null)
-				type.TypeInitializer.Invoke(null, null);
-		}
+		foreach (KeyValuePair<FieldInfo, object> pair in s_dicInitial)
+			pair.Key.SetValue(null, pair.Value);
 		Advertisement.TestResult = ShowResult.Finished;
 		BillingStore.TestPaidProducts = new string[0];
 		NPBinding.NotificationService.CancelAllLocalNotification();
