@@ -102,14 +102,15 @@ namespace Example
 			clsMain.m_objTextTheme = LabelledButton("Theme", group, clsMain.OnClicked_Theme, "TextTheme", 270.0f, -560.0f);
 			clsMain.m_objNewImage = Build.At(Build.Image("New", Parent(clsMain.m_objTextTheme), "UI/img_new").gameObject, 80.0f, 60.0f);
 
-			// Option panel: CMainManager lays the buttons out and slides the panel for the premium button.
+			// Option panel: the buttons stand as in the premium layout; without the premium button CMainManager
+			// lays them out again.
 			GameObject panel = Build.Image("OptionPanel", canvas, "UI/bg_option").gameObject;
 			clsMain.m_objOptionPanel = panel;
-			clsMain.m_objTextSound = LabelledButton("Sound", panel, clsMain.OnClicked_Sound, "TextSound", 0.0f, 0.0f);
-			clsMain.m_objTextNotification = LabelledButton("Alarm", panel, clsMain.OnClicekd_Alarm, "TextNotification", 0.0f, 0.0f);
-			clsMain.m_objTextShare = LabelledButton("Share", panel, clsMain.OnClicked_Share, "TextShare", 0.0f, 0.0f);
+			clsMain.m_objTextSound = LabelledButton("Sound", panel, clsMain.OnClicked_Sound, "TextSound", -240.0f, 19.0f);
+			clsMain.m_objTextNotification = LabelledButton("Alarm", panel, clsMain.OnClicekd_Alarm, "TextNotification", -80.0f, 19.0f);
+			clsMain.m_objTextShare = LabelledButton("Share", panel, clsMain.OnClicked_Share, "TextShare", 80.0f, 19.0f);
 			// The review option goes to the store page, as the prompt's yes does.
-			clsMain.m_objTextReview = LabelledButton("Review", panel, clsMain.OnClicked_ReviewYes, "TextReview", 0.0f, 0.0f);
+			clsMain.m_objTextReview = LabelledButton("Review", panel, clsMain.OnClicked_ReviewYes, "TextReview", 240.0f, 19.0f);
 			clsMain.m_objOptionButtons = new GameObject[] { Parent(clsMain.m_objTextSound), Parent(clsMain.m_objTextNotification), Parent(clsMain.m_objTextShare), Parent(clsMain.m_objTextReview) };
 			clsMain.m_uiBtnSound = clsMain.m_objOptionButtons[0].GetComponent<Image>();
 			clsMain.m_uiBtnAlarm = clsMain.m_objOptionButtons[1].GetComponent<Image>();
