@@ -1556,7 +1556,7 @@ public class CGameManager : MonoBehaviour {
 			}
 			clsPrevInfo = clsInfo;
 		}
-		return 0;
+		return clsPrevInfo.TownLevel;
 	}
 
 	public int GetTownPopulationAtLevel(int nTownLevel) {
