@@ -998,8 +998,9 @@ public class CBlockGroup : MonoBehaviour {
             // listBlockInfo needs at least as many entries as the shape has cells, in the same
             // order as the type map.
             var cType = GetCreateTypeWithProperty(listBlockInfo[nIndex].nProperty);
-            // bAvoidLevel stays false, so saved levels are restored exactly.
-            AddToGroup(Instantiate(obj) as GameObject, cType, axis, nBlockType, listBlockInfo[nIndex].nLevel);
+            // bAvoidLevel stays false, so saved levels are restored exactly; for an item the level
+            // picks its kind, so the saved kind is passed as that level.
+            AddToGroup(Instantiate(obj) as GameObject, cType, axis, nBlockType, cType == CreateType.Item ? listBlockInfo[nIndex].nProperty - CBlock.Property.ItemRow : listBlockInfo[nIndex].nLevel);
             ++nIndex;
         }
     }
