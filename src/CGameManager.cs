@@ -2981,6 +2981,7 @@ public class CGameManager : MonoBehaviour {
 		
 		clsBlockTemp.SetTarget(clsBlock.gameObject);
 		clsBlockTemp.MergeTarget(-1);
+		clsBlockTemp.SetManager(this);
 	}
 
     List<BlockInfo> GetBlockInfoList(List<GameObject> listBlock) {
