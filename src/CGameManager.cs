@@ -2113,6 +2113,7 @@ public class CGameManager : MonoBehaviour {
 
 		m_nShuffleCount += nCount;
 		UpdateShuffleText();
+		SaveBackup();
 	}
 
 	/// <summary>
