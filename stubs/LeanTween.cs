@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 
 public enum LeanTweenType
 {
@@ -29,7 +28,7 @@ public class LTDescr
 	internal Vector3 to;
 	internal Color colorFrom;
 	internal Color colorTo;
-	internal List<Component> alphaTargets;
+	internal List<SpriteRenderer> alphaTargets;
 	internal List<float> alphaFrom;
 	internal Action onComplete;
 	internal Action<object> onCompleteObject;
@@ -151,11 +150,6 @@ public static class LeanTween
 			descr.reverse = !descr.reverse;
 			descr.elapsed = descr.delay;
 		}
-		else if (descr.loopType != LeanTweenType.once)
-		{
-			// A repeating loop starts again from the start, waiting its delay each time.
-			descr.elapsed = 0f;
-		}
 		else
 		{
 			descr.over = true;
@@ -183,13 +177,8 @@ public static class LeanTween
 				descr.from = transform.localScale;
 				break;
 			case LTDescr.Kind.Alpha:
-				descr.alphaTargets = new List<Component>();
+				descr.alphaTargets = new List<SpriteRenderer>();
 				descr.alphaFrom = new List<float>();
-				foreach (Graphic graphic in descr.obj.GetComponentsInChildren<Graphic>())
-				{
-					descr.alphaTargets.Add(graphic);
-					descr.alphaFrom.Add(graphic.color.a);
-				}
 				foreach (SpriteRenderer renderer in descr.obj.GetComponentsInChildren<SpriteRenderer>())
 				{
 					descr.alphaTargets.Add(renderer);
@@ -218,19 +207,8 @@ public static class LeanTween
 				for (int i = 0; i < descr.alphaTargets.Count; i++)
 				{
 					float fAlpha = descr.alphaFrom[i] + (descr.to.x - descr.alphaFrom[i]) * t;
-					Graphic graphic = descr.alphaTargets[i] as Graphic;
-					if (graphic != null)
-					{
-						Color color = graphic.color;
-						graphic.color = new Color(color.r, color.g, color.b, fAlpha);
-						continue;
-					}
-					SpriteRenderer renderer = descr.alphaTargets[i] as SpriteRenderer;
-					if (renderer != null)
-					{
-						Color color = renderer.color;
-						renderer.color = new Color(color.r, color.g, color.b, fAlpha);
-					}
+					Color color = descr.alphaTargets[i].color;
+					descr.alphaTargets[i].color = new Color(color.r, color.g, color.b, fAlpha);
 				}
 				break;
 			case LTDescr.Kind.ColorValue:

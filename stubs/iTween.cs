@@ -66,10 +66,6 @@ public class iTween
 
 	static void Add(GameObject target, Kind kind, Hashtable args)
 	{
-		if (target == null)
-		{
-			return;
-		}
 		if (!s_bHooked)
 		{
 			EngineHost.OnFrame += OnFrame;
@@ -152,7 +148,7 @@ public class iTween
 				tween.to = (Vector3)tween.args["scale"];
 				break;
 			default:
-				float fAlpha = tween.args.ContainsKey("alpha") ? GetFloat(tween.args, "alpha", 0f) : GetFloat(tween.args, "amount", 0f);
+				float fAlpha = GetFloat(tween.args, "alpha", 0f);
 				tween.fadeTargets = new List<Component>();
 				tween.fadeFrom = new List<float>();
 				tween.fadeTo = new List<float>();
@@ -217,20 +213,6 @@ public class iTween
 		{
 			return;
 		}
-		try
-		{
-			if (tween.args.ContainsKey(strKey + "params"))
-			{
-				tween.obj.SendMessage(strMethod, tween.args[strKey + "params"]);
-			}
-			else
-			{
-				tween.obj.SendMessage(strMethod);
-			}
-		}
-		catch (System.Exception e)
-		{
-			Debug.LogException(e);
-		}
+		tween.obj.SendMessage(strMethod, tween.args[strKey + "params"]);
 	}
 }

@@ -68,7 +68,7 @@ namespace JSON
 		public void Add(string key, int value) { m_node[key] = value; }
 		public void Add(string key, double value) { m_node[key] = value; }
 		public void Add(string key, string value) { m_node[key] = value; }
-		public void Add(string key, JSONObject value) { m_node[key] = value.m_node.Parent == null ? value.m_node : value.m_node.DeepClone(); }
+		public void Add(string key, JSONObject value) { m_node[key] = value.m_node; }
 
 		public override string ToString()
 		{

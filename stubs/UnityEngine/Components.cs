@@ -9,11 +9,9 @@ namespace UnityEngine
 {
 	public class Renderer : Component
 	{
-		[SerializeField] private bool m_Enabled = true;
 		[SerializeField] private int m_SortingOrder;
 		[SerializeField] private string m_SortingLayerName = "Default";
 
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
 		public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
@@ -44,42 +42,26 @@ namespace UnityEngine
 
 	public sealed class ParticleSystemRenderer : Renderer { }
 
-	public sealed class ParticleSystem : Component
-	{
-		private bool m_bPlaying;
+	public sealed class ParticleSystem : Component { }
 
-		public bool isPlaying { get { return m_bPlaying; } }
-		public void Play() { m_bPlaying = true; }
-		public void Play(bool withChildren) { m_bPlaying = true; }
-		public void Stop() { m_bPlaying = false; }
-		public void Stop(bool withChildren) { m_bPlaying = false; }
-	}
-
-	public sealed class AudioClip : Object
-	{
-		internal AudioClip(string name) { this.name = name; }
-	}
+	public sealed class AudioClip : Object { }
 
 	public sealed class AudioSource : Behaviour
 	{
 		[SerializeField] private AudioClip m_Clip;
 		[SerializeField] private bool m_Loop;
 		[SerializeField] private bool m_Mute;
-		[SerializeField] private float m_Volume = 1f;
 		[SerializeField] private bool m_PlayOnAwake = true;
 		private bool m_bPlaying;
 
 		public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
 		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
 		public bool mute { get { return m_Mute; } set { m_Mute = value; } }
-		public float volume { get { return m_Volume; } set { m_Volume = value; } }
 		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
 		// No sound is played: a source counts as playing from Play until Stop.
 		public bool isPlaying { get { return m_bPlaying; } }
 		public void Play() { m_bPlaying = true; }
 		public void Stop() { m_bPlaying = false; }
-		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 
 	public sealed class AudioListener : Behaviour
@@ -87,13 +69,7 @@ namespace UnityEngine
 		public static float volume { get; set; } = 1f;
 	}
 
-	public class Collider : Component
-	{
-		[SerializeField] private bool m_Enabled = true;
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-	}
-
-	public sealed class BoxCollider : Collider
+	public sealed class BoxCollider : Component
 	{
 		[SerializeField] private Vector3 m_Center = Vector3.zero;
 		[SerializeField] private Vector3 m_Size = Vector3.one;
@@ -104,24 +80,21 @@ namespace UnityEngine
 
 	public struct RaycastHit
 	{
-		public Collider collider { get; internal set; }
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
-		public Vector3 point { get; internal set; }
+		public BoxCollider collider { get; internal set; }
+		public Transform transform { get { return collider.transform; } }
 		public float distance { get; internal set; }
 	}
 
 	public static class Physics
 	{
-		// Hits the nearest enabled BoxCollider, active in the scene, whose box holds the ray's x and y.
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
+		// Hits the nearest BoxCollider, active in the scene, whose box holds the ray's x and y.
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{
 			hitInfo = new RaycastHit();
 			bool bHit = false;
 			foreach (Object o in Engine.FindObjectsOfType(typeof(BoxCollider)))
 			{
 				BoxCollider box = (BoxCollider)o;
-				if (!box.enabled)
-					continue;
 				Vector3 scale = box.transform.lossyScale;
 				Vector3 center = box.transform.position + Vector3.Scale(box.center, scale);
 				Vector3 half = Vector3.Scale(box.size, scale) * 0.5f;
@@ -130,12 +103,11 @@ namespace UnityEngine
 				if (p.x < center.x - half.x || p.x > center.x + half.x || p.y < center.y - half.y || p.y > center.y + half.y)
 					continue;
 				float fDistance = Math.Max(0f, center.z - half.z - p.z);
-				if (fDistance > maxDistance || (bHit && fDistance >= hitInfo.distance))
+				if (bHit && fDistance >= hitInfo.distance)
 					continue;
 				bHit = true;
 				hitInfo.collider = box;
 				hitInfo.distance = fDistance;
-				hitInfo.point = new Vector3(p.x, p.y, p.z + fDistance);
 			}
 			return bHit;
 		}
@@ -147,28 +119,18 @@ namespace UnityEngine
 		internal const float PixelsPerUnit = 100f;
 
 		[SerializeField] private bool m_Orthographic = true;
-		[SerializeField] private float m_OrthographicSize = Screen.height / PixelsPerUnit / 2f;
 
 		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
-		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
 
-		// The enabled active camera tagged MainCamera, else the first enabled active camera.
+		// The active camera tagged MainCamera.
 		public static Camera main
 		{
 			get
 			{
-				Camera first = null;
 				foreach (Object o in Engine.FindObjectsOfType(typeof(Camera)))
-				{
-					Camera cam = (Camera)o;
-					if (!cam.enabled)
-						continue;
-					if (cam.CompareTag("MainCamera"))
-						return cam;
-					if (first == null)
-						first = cam;
-				}
-				return first;
+					if (((Camera)o).CompareTag("MainCamera"))
+						return (Camera)o;
+				return null;
 			}
 		}
 
@@ -184,19 +146,13 @@ namespace UnityEngine
 
 		public Vector3 ScreenToWorldPoint(Vector3 position) { return ToWorld(transform.position, position); }
 		public Vector3 WorldToScreenPoint(Vector3 position) { return ToScreen(transform.position, position); }
-		public Ray ScreenPointToRay(Vector3 position) { return new Ray(ToWorld(transform.position, new Vector3(position.x, position.y, 0f)), Vector3.forward); }
+		public Ray ScreenPointToRay(Vector3 position) { return new Ray(ToWorld(transform.position, new Vector3(position.x, position.y, 0f))); }
 	}
 
-	public class Texture : Object
-	{
-		public virtual int width { get { return 0; } }
-		public virtual int height { get { return 0; } }
-	}
-
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { ARGB32 = 5 }
 
 	// Pixels in memory, row 0 at the bottom as in the engine.
-	public sealed class Texture2D : Texture
+	public sealed class Texture2D : Object
 	{
 		private int m_nWidth;
 		private int m_nHeight;
@@ -205,8 +161,8 @@ namespace UnityEngine
 		public Texture2D(int width, int height) { m_nWidth = width; m_nHeight = height; }
 		public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
-		public override int width { get { return m_nWidth; } }
-		public override int height { get { return m_nHeight; } }
+		public int width { get { return m_nWidth; } }
+		public int height { get { return m_nHeight; } }
 
 		private Color[] Pixels
 		{
@@ -231,9 +187,6 @@ namespace UnityEngine
 				Pixels[y * m_nWidth + x] = color;
 		}
 
-		public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
-		public void SetPixels(Color[] colors) { SetPixels(0, 0, m_nWidth, m_nHeight, colors); }
-
 		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
 		{
 			for (int j = 0; j < blockHeight; j++)
@@ -248,10 +201,8 @@ namespace UnityEngine
 				for (int i = 0; i < (int)source.width; i++)
 					SetPixel(destX + i, destY + j, Color.black);
 		}
-		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { ReadPixels(source, destX, destY); }
 
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
 
 		public bool LoadImage(byte[] data)
 		{
@@ -320,9 +271,6 @@ namespace UnityEngine
 
 		public Texture2D texture { get { return m_texture; } }
 		public Rect rect { get { return m_rect; } }
-		public Rect textureRect { get { return m_rect; } }
-		public float pixelsPerUnit { get { return m_fPixelsPerUnit; } }
-		public Vector2 pivot { get { return new Vector2(m_pivot.x * m_rect.width, m_pivot.y * m_rect.height); } }
 
 		public Bounds bounds
 		{
@@ -335,13 +283,5 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class Font : Object
-	{
-		public Font() { }
-		public Font(string name) { this.name = name; }
-	}
-
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public sealed class Font : Object { }
 }

@@ -22,7 +22,6 @@ namespace UnityEngine
 		private static readonly List<Coroutine> s_listCoroutine = new List<Coroutine>();
 		private static readonly List<KeyValuePair<Object, int>> s_listDestroy = new List<KeyValuePair<Object, int>>();
 		private static readonly List<AsyncOperation> s_listAsync = new List<AsyncOperation>();
-		private static readonly HashSet<GameObject> s_setDestroying = new HashSet<GameObject>();
 		private static readonly Dictionary<(Type, string, int), MethodInfo> s_dicMethod = new Dictionary<(Type, string, int), MethodInfo>();
 		private static readonly Dictionary<Type, List<FieldInfo>> s_dicFields = new Dictionary<Type, List<FieldInfo>>();
 
@@ -69,15 +68,13 @@ namespace UnityEngine
 		internal static void SyncBehaviour(MonoBehaviour mb)
 		{
 			GameObject go = mb.m_gameObject;
-			if (mb.m_bDestroyed || go == null || go.m_bTemplate || s_nSceneBuilding > 0)
+			if (mb.m_bDestroyed || go.m_bTemplate || s_nSceneBuilding > 0)
 				return;
 			bool bActive = ActiveInHierarchy(go);
 			if (bActive && !mb.m_bAwoken)
 			{
 				mb.m_bAwoken = true;
 				Call(mb, "Awake");
-				if (mb.m_bDestroyed)
-					return;
 				bActive = ActiveInHierarchy(go);
 			}
 			bool bWant = bActive && mb.enabled;
@@ -92,7 +89,7 @@ namespace UnityEngine
 				Call(mb, "OnDisable");
 			}
 			if (!bActive)
-				StopCoroutine(mb, null, null);
+				StopCoroutine(mb);
 		}
 
 		private static MethodInfo FindMethod(Type type, string name, int nParams)
@@ -124,17 +121,11 @@ namespace UnityEngine
 		{
 			try
 			{
-				IEnumerator routine = m.Invoke(mb, args) as IEnumerator;
-				if (routine != null)
-					StartCoroutine(mb, routine);
+				m.Invoke(mb, args);
 			}
 			catch (TargetInvocationException e)
 			{
 				LogException(e.InnerException, mb.GetType().Name + "." + what);
-			}
-			catch (ArgumentException e)
-			{
-				LogException(e, mb.GetType().Name + "." + what);
 			}
 		}
 
@@ -145,7 +136,7 @@ namespace UnityEngine
 			Console.Error.WriteLine(e.GetType().Name + " in " + where + ": " + e.Message + Environment.NewLine + trace);
 		}
 
-		internal static void SendMessage(GameObject go, string name, object value, bool bHasValue, SendMessageOptions options)
+		internal static void SendMessage(GameObject go, string name, object value)
 		{
 			if (go.m_bDestroyed || !ActiveInHierarchy(go))
 				return;
@@ -156,19 +147,12 @@ namespace UnityEngine
 				if (mb == null || mb.m_bDestroyed)
 					continue;
 				MethodInfo m1 = FindMethod(mb.GetType(), name, 1);
-				MethodInfo m0 = FindMethod(mb.GetType(), name, 0);
-				bool bAccepts = m1 != null && (value == null ? !m1.GetParameters()[0].ParameterType.IsValueType : m1.GetParameters()[0].ParameterType.IsInstanceOfType(value));
-				if (bHasValue && bAccepts)
-					Invoke(mb, m1, new object[] { value }, name);
-				else if (m0 != null)
-					Invoke(mb, m0, new object[0], name);
-				else if (m1 != null)
-					Invoke(mb, m1, new object[] { value }, name);
-				else
+				if (m1 == null)
 					continue;
+				Invoke(mb, m1, new object[] { value }, name);
 				bFound = true;
 			}
-			if (!bFound && options == SendMessageOptions.RequireReceiver)
+			if (!bFound)
 				Debug.LogError("SendMessage " + name + " has no receiver!");
 		}
 
@@ -176,9 +160,7 @@ namespace UnityEngine
 
 		internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
 		{
-			if (routine == null)
-				return null;
-			if (mb.m_bDestroyed || mb.m_gameObject == null || mb.m_gameObject.m_bTemplate || !ActiveInHierarchy(mb.m_gameObject))
+			if (mb.m_bDestroyed || mb.m_gameObject.m_bTemplate || !ActiveInHierarchy(mb.m_gameObject))
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
 				return null;
@@ -189,10 +171,10 @@ namespace UnityEngine
 			return co;
 		}
 
-		internal static void StopCoroutine(MonoBehaviour mb, Coroutine routine, IEnumerator enumerator)
+		internal static void StopCoroutine(MonoBehaviour mb)
 		{
 			foreach (Coroutine co in s_listCoroutine)
-				if (co.m_owner == mb && ((routine == null && enumerator == null) || co == routine || co.m_routine == enumerator))
+				if (co.m_owner == mb)
 					co.m_bDone = true;
 		}
 
@@ -245,8 +227,6 @@ namespace UnityEngine
 				return s_nFrame >= co.m_nDueFrame;
 			if (co.m_wait is AsyncOperation)
 				return ((AsyncOperation)co.m_wait).isDone;
-			if (co.m_wait is Coroutine)
-				return ((Coroutine)co.m_wait).m_bDone;
 			return true;
 		}
 
@@ -260,15 +240,9 @@ namespace UnityEngine
 
 		// ---- Instantiate ----
 
-		internal static Object Instantiate(Object original, Transform parent, bool bWorldSpace, bool bHasPosition, Vector3 position)
+		internal static Object Instantiate(Object original)
 		{
-			if (Object.IsNull(original))
-				throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject src = original as GameObject;
-			if (src == null && original is Component)
-				src = ((Component)original).m_gameObject;
-			if (src == null)
-				throw new NotSupportedException("Instantiate of a " + original.GetType().Name + " is not supported by the stand-in");
+			GameObject src = (GameObject)original;
 
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
@@ -276,19 +250,6 @@ namespace UnityEngine
 			dst.name = src.name + "(Clone)";
 			foreach (KeyValuePair<Component, Component> pair in pairs)
 				CopyFields(pair.Key, pair.Value, pair.Key.GetType(), map, 0);
-
-			Transform t = dst.m_transform;
-			if (bHasPosition)
-				t.localPosition = position;
-			if (parent != null)
-			{
-				if (bWorldSpace)
-				{
-					t.localPosition = src.m_transform.position;
-					t.localScale = src.m_transform.lossyScale;
-				}
-				t.SetParentRaw(parent, bWorldSpace);
-			}
 			SyncTree(dst);
 			return map[original];
 		}
@@ -401,12 +362,6 @@ namespace UnityEngine
 		{
 			if (Object.IsNull(obj))
 				return;
-			GameObject go = obj as GameObject ?? (obj is Component ? ((Component)obj).m_gameObject : null);
-			if (go != null && go.m_bTemplate && s_nTemplateDepth == 0)
-			{
-				Debug.LogError("Destroying assets is not permitted to avoid data loss: " + obj.name);
-				return;
-			}
 			s_listDestroy.Add(new KeyValuePair<Object, int>(obj, s_nFrame + FramesFor(t)));
 		}
 
@@ -422,37 +377,13 @@ namespace UnityEngine
 		{
 			if (Object.IsNull(obj))
 				return;
-			if (obj is GameObject)
-			{
-				GameObject go = (GameObject)obj;
-				if (!s_setDestroying.Add(go))
-					return;
-				try
-				{
-					DestroyCallbacks(go);
-					if (go.m_transform.m_parent != null)
-						go.m_transform.m_parent.m_listChild.Remove(go.m_transform);
-					go.m_transform.m_parent = null;
-					MarkDestroyed(go);
-				}
-				finally
-				{
-					s_setDestroying.Remove(go);
-				}
-				s_listObject.RemoveAll(o => o.m_bDestroyed);
-			}
-			else if (obj is Transform)
-				Debug.LogError("Can't destroy Transform component of '" + obj.name + "'. If you want to destroy the game object, please call 'Destroy' on the game object instead.");
-			else if (obj is Component)
-			{
-				Component c = (Component)obj;
-				if (c is MonoBehaviour)
-					DestroyCallbacks((MonoBehaviour)c);
-				c.m_gameObject.m_listComponent.Remove(c);
-				c.m_bDestroyed = true;
-			}
-			else
-				obj.m_bDestroyed = true;
+			GameObject go = (GameObject)obj;
+			DestroyCallbacks(go);
+			if (go.m_transform.m_parent != null)
+				go.m_transform.m_parent.m_listChild.Remove(go.m_transform);
+			go.m_transform.m_parent = null;
+			MarkDestroyed(go);
+			s_listObject.RemoveAll(o => o.m_bDestroyed);
 		}
 
 		private static void DestroyCallbacks(MonoBehaviour mb)
@@ -462,9 +393,9 @@ namespace UnityEngine
 				mb.m_bOnEnabled = false;
 				Call(mb, "OnDisable");
 			}
-			if (mb.m_bAwoken && !mb.m_gameObject.m_bTemplate)
+			if (mb.m_bAwoken)
 				Call(mb, "OnDestroy");
-			StopCoroutine(mb, null, null);
+			StopCoroutine(mb);
 		}
 
 		private static void DestroyCallbacks(GameObject go)
@@ -483,7 +414,7 @@ namespace UnityEngine
 			{
 				c.m_bDestroyed = true;
 				if (c is MonoBehaviour)
-					StopCoroutine((MonoBehaviour)c, null, null);
+					StopCoroutine((MonoBehaviour)c);
 			}
 			foreach (Transform child in go.m_transform.m_listChild)
 				MarkDestroyed(child.m_gameObject);
@@ -491,9 +422,7 @@ namespace UnityEngine
 
 		internal static void DontDestroyOnLoad(Object target)
 		{
-			GameObject go = target as GameObject ?? (target is Component ? ((Component)target).m_gameObject : null);
-			if (go != null)
-				go.m_transform.root.m_gameObject.m_bKeep = true;
+			((Component)target).transform.root.m_gameObject.m_bKeep = true;
 		}
 
 		internal static List<Object> FindObjectsOfType(Type type)
@@ -503,8 +432,6 @@ namespace UnityEngine
 			{
 				if (!InScene(go) || !ActiveInHierarchy(go))
 					continue;
-				if (type.IsInstanceOfType(go))
-					list.Add(go);
 				foreach (Component c in go.m_listComponent)
 					if (type.IsInstanceOfType(c))
 						list.Add(c);
@@ -551,12 +478,7 @@ namespace UnityEngine
 
 		internal static void LoadSceneNow(string name)
 		{
-			Action build;
-			if (!s_dicScene.TryGetValue(name, out build))
-			{
-				Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been registered.");
-				return;
-			}
+			Action build = s_dicScene[name];
 			foreach (GameObject go in s_listObject.ToArray())
 				if (InScene(go) && go.m_transform.m_parent == null && !go.m_bKeep)
 					DestroyNow(go);
@@ -645,7 +567,6 @@ namespace UnityEngine
 			s_listCoroutine.Clear();
 			s_listDestroy.Clear();
 			s_listAsync.Clear();
-			s_setDestroying.Clear();
 			s_nFrame = 0;
 			s_nTemplateDepth = 0;
 			s_nSceneBuilding = 0;

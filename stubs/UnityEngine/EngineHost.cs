@@ -44,8 +44,6 @@ namespace UnityEngine
 
 		public static void LoadScene(string name)
 		{
-			if (!Engine.s_dicScene.ContainsKey(name))
-				throw new ArgumentException("No scene registered as " + name);
 			Engine.s_strPendingScene = null;
 			Engine.LoadSceneNow(name);
 		}
@@ -91,7 +89,7 @@ namespace UnityEngine
 					if (c is Button)
 						((Button)c).Press();
 					else if (c is EventTrigger && ((EventTrigger)c).enabled)
-						((EventTrigger)c).Click(new PointerEventData());
+						((EventTrigger)c).Click(new BaseEventData());
 				}
 				catch (Exception e)
 				{
@@ -105,8 +103,7 @@ namespace UnityEngine
 		public static string ScreenPrint()
 		{
 			StringBuilder sb = new StringBuilder();
-			Camera cam = Camera.main;
-			Vector3 camPos = cam == null ? Vector3.zero : cam.transform.position;
+			Vector3 camPos = Camera.main.transform.position;
 			foreach (GameObject go in Engine.s_listObject.ToArray())
 			{
 				if (!Engine.InScene(go) || !Engine.ActiveInHierarchy(go))
@@ -128,7 +125,7 @@ namespace UnityEngine
 					else if (c is SpriteRenderer)
 					{
 						SpriteRenderer r = (SpriteRenderer)c;
-						if (r.enabled && r.sprite != null && r.color.a > 0f)
+						if (r.sprite != null && r.color.a > 0f)
 						{
 							Vector3 p = Camera.ToScreen(camPos, r.transform.position);
 							sb.Append("Sprite ").Append(go.name).Append(" \"").Append(r.sprite.name).Append("\" @")

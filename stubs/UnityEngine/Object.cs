@@ -11,14 +11,6 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class HideInInspector : Attribute { }
 
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute
-	{
-		public RequireComponent(Type type) { }
-	}
-
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
 	public class Object
 	{
 		private string m_strName = "";
@@ -49,23 +41,14 @@ namespace UnityEngine
 		public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-		public static Object Instantiate(Object original) { return Engine.Instantiate(original, null, false, false, Vector3.zero); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Instantiate(original, null, false, true, position); }
-		public static Object Instantiate(Object original, Transform parent) { return Engine.Instantiate(original, parent, false, false, Vector3.zero); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Engine.Instantiate(original, parent, instantiateInWorldSpace, false, Vector3.zero); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Instantiate(original); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target) { Engine.DontDestroyOnLoad(target); }
 
 		public static Object FindObjectOfType(Type type) { return Engine.FindObjectOfType(type); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)Engine.FindObjectOfType(typeof(T)); }
-		public static Object[] FindObjectsOfType(Type type) { return Engine.FindObjectsOfType(type).ToArray(); }
-		public static T[] FindObjectsOfType<T>() where T : Object { return Engine.FindObjectsOfType(typeof(T)).ConvertAll(o => (T)o).ToArray(); }
 	}
 
 	public sealed class GameObject : Object
@@ -83,11 +66,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
-		public GameObject(string name, params Type[] components) : this(name, false)
-		{
-			foreach (Type type in components)
-				AddComponent(type);
-		}
 
 		internal GameObject(string name, bool bRect)
 		{
@@ -108,8 +86,6 @@ namespace UnityEngine
 			m_bActive = value;
 			Engine.SyncTree(this);
 		}
-
-		public bool CompareTag(string strTag) { return tag == strTag; }
 
 		internal void Attach(Component c)
 		{
@@ -141,10 +117,9 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
-			if (typeof(Transform).IsAssignableFrom(type))
+			if (type == typeof(RectTransform))
 			{
-				if (type == typeof(RectTransform))
-					EnsureRectTransform();
+				EnsureRectTransform();
 				return m_transform;
 			}
 			if (type.Namespace == "UnityEngine.UI")
@@ -174,53 +149,40 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public Component GetComponentInChildren(Type type, bool includeInactive = false)
+		public Component GetComponentInChildren(Type type)
 		{
-			if (!includeInactive && !Engine.ActiveInHierarchy(this))
+			if (!Engine.ActiveInHierarchy(this))
 				return null;
 			Component self = GetComponent(type);
 			if (self != null)
 				return self;
 			foreach (Transform child in m_transform.m_listChild)
 			{
-				Component c = child.gameObject.GetComponentInChildren(type, includeInactive);
+				Component c = child.gameObject.GetComponentInChildren(type);
 				if (c != null)
 					return c;
 			}
 			return null;
 		}
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
+		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
 
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		public T[] GetComponentsInChildren<T>()
 		{
 			List<T> list = new List<T>();
-			CollectInChildren(list, includeInactive);
+			CollectInChildren(list);
 			return list.ToArray();
 		}
 
-		private void CollectInChildren<T>(List<T> list, bool includeInactive)
+		private void CollectInChildren<T>(List<T> list)
 		{
-			if (!includeInactive && !Engine.ActiveInHierarchy(this))
+			if (!Engine.ActiveInHierarchy(this))
 				return;
 			list.AddRange(GetComponents<T>());
 			foreach (Transform child in m_transform.m_listChild)
-				child.gameObject.CollectInChildren(list, includeInactive);
+				child.gameObject.CollectInChildren(list);
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = m_transform; t != null; t = t.m_parent)
-			{
-				object c = t.gameObject.GetComponent(typeof(T));
-				if (c != null)
-					return (T)c;
-			}
-			return default(T);
-		}
-
-		public void SendMessage(string methodName) { Engine.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { Engine.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { Engine.SendMessage(this, methodName, value, true, options); }
+		public void SendMessage(string methodName, object value) { Engine.SendMessage(this, methodName, value); }
 	}
 
 	public class Component : Object
@@ -241,14 +203,7 @@ namespace UnityEngine
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		public bool CompareTag(string strTag) { return m_gameObject.tag == strTag; }
-		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-		public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
-		public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
 	}
 
 	public class Behaviour : Component
@@ -278,17 +233,11 @@ namespace UnityEngine
 		internal bool m_bStarted;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(this, routine, null); }
-		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, null, routine); }
-		public void StopAllCoroutines() { Engine.StopCoroutine(this, null, null); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class Transform : Component, IEnumerable
 	{
 		[SerializeField] private Vector3 m_LocalPosition = Vector3.zero;
-		[SerializeField] private Quaternion m_LocalRotation = Quaternion.identity;
 		[SerializeField] private Vector3 m_LocalScale = Vector3.one;
 		internal Transform m_parent;
 		internal readonly List<Transform> m_listChild = new List<Transform>();
@@ -296,7 +245,6 @@ namespace UnityEngine
 		internal void CopyFrom(Transform t)
 		{
 			m_LocalPosition = t.m_LocalPosition;
-			m_LocalRotation = t.m_LocalRotation;
 			m_LocalScale = t.m_LocalScale;
 			m_parent = t.m_parent;
 			if (m_parent != null)
@@ -308,8 +256,6 @@ namespace UnityEngine
 
 		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
 		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
-		public Quaternion rotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
 
 		// World position = parent's world position + parent's world scale * local position (no rotation).
 		public Vector3 position
@@ -328,25 +274,14 @@ namespace UnityEngine
 			return new Vector3(b.x == 0f ? 0f : a.x / b.x, b.y == 0f ? 0f : a.y / b.y, b.z == 0f ? 0f : a.z / b.z);
 		}
 
-		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
+		public Transform parent { get { return m_parent; } set { SetParent(value); } }
 		public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
 
-		public void SetParent(Transform p) { SetParent(p, true); }
+		// Every caller keeps the world position.
+		public void SetParent(Transform p, bool worldPositionStays) { SetParent(p); }
 
-		public void SetParent(Transform p, bool worldPositionStays)
+		public void SetParent(Transform p)
 		{
-			SetParentRaw(p, worldPositionStays);
-			Engine.SyncTree(gameObject);
-		}
-
-		internal void SetParentRaw(Transform p, bool worldPositionStays)
-		{
-			for (Transform t = p; t != null; t = t.m_parent)
-				if (t == this)
-				{
-					Debug.LogError("Transform.SetParent: " + name + " can't be a child of itself or of its children");
-					return;
-				}
 			Vector3 vecPosition = position;
 			Vector3 vecScale = lossyScale;
 			if (m_parent != null)
@@ -354,46 +289,12 @@ namespace UnityEngine
 			m_parent = p;
 			if (p != null)
 				p.m_listChild.Add(this);
-			if (worldPositionStays)
-			{
-				position = vecPosition;
-				m_LocalScale = p == null ? vecScale : Divide(vecScale, p.lossyScale);
-			}
+			position = vecPosition;
+			m_LocalScale = p == null ? vecScale : Divide(vecScale, p.lossyScale);
+			Engine.SyncTree(gameObject);
 		}
 
 		public int childCount { get { return m_listChild.Count; } }
-		public Transform GetChild(int index) { return m_listChild[index]; }
-
-		public Transform Find(string n)
-		{
-			Transform t = this;
-			foreach (string part in n.Split('/'))
-			{
-				t = t.m_listChild.Find(c => c.name == part);
-				if (t == null)
-					return null;
-			}
-			return t;
-		}
-
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t.m_parent)
-				if (t == p)
-					return true;
-			return false;
-		}
-
-		public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_listChild.IndexOf(this); }
-		public void SetSiblingIndex(int index)
-		{
-			if (m_parent == null)
-				return;
-			m_parent.m_listChild.Remove(this);
-			m_parent.m_listChild.Insert(Math.Max(0, Math.Min(index, m_parent.m_listChild.Count)), this);
-		}
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
 		public IEnumerator GetEnumerator() { return new List<Transform>(m_listChild).GetEnumerator(); }
 	}
@@ -401,16 +302,7 @@ namespace UnityEngine
 	public sealed class RectTransform : Transform
 	{
 		[SerializeField] private Vector2 m_SizeDelta = new Vector2(100f, 100f);
-		[SerializeField] private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
 
 		public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
-		public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
-		// Anchors are not simulated: the anchored position is the local position.
-		public Vector2 anchoredPosition
-		{
-			get { return localPosition; }
-			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-		}
-		public Rect rect { get { return new Rect(-m_SizeDelta.x * m_Pivot.x, -m_SizeDelta.y * m_Pivot.y, m_SizeDelta.x, m_SizeDelta.y); } }
 	}
 }

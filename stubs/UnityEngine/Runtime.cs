@@ -7,12 +7,9 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-	public class YieldInstruction { }
-
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal readonly MonoBehaviour m_owner;
-		internal readonly IEnumerator m_routine;
 		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal bool m_bDone;
 		internal object m_wait;
@@ -23,45 +20,39 @@ namespace UnityEngine
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			m_owner = owner;
-			m_routine = routine;
 			m_stack.Push(routine);
 		}
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float m_fSeconds;
 		public WaitForSeconds(float seconds) { m_fSeconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
+	public sealed class WaitForEndOfFrame { }
 
-	public class AsyncOperation : YieldInstruction
+	public class AsyncOperation
 	{
 		internal bool m_bDone;
 		public bool isDone { get { return m_bDone; } }
-		public float progress { get { return m_bDone ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	public static class Time
 	{
 		public static float deltaTime { get { return Engine.FrameTime; } }
 		public static float time { get { return Engine.s_nFrame * Engine.FrameTime; } }
-		public static int frameCount { get { return Engine.s_nFrame; } }
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
-	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
+	public enum KeyCode { Escape = 27 }
 
 	public struct Touch
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	public static class Input
@@ -71,10 +62,8 @@ namespace UnityEngine
 		private static bool s_bEscape;
 		private static bool s_bPendingEscape;
 		private static Vector3 s_vecMouse;
-		private static Vector2 s_vecLastTouch;
 
 		public static int touchCount { get { return s_touches.Length; } }
-		public static Touch[] touches { get { return (Touch[])s_touches.Clone(); } }
 		public static Touch GetTouch(int index) { return s_touches[index]; }
 		public static Vector3 mousePosition { get { return s_vecMouse; } }
 		public static bool GetKeyDown(KeyCode key) { return key == KeyCode.Escape && s_bEscape; }
@@ -85,8 +74,6 @@ namespace UnityEngine
 			t.fingerId = 0;
 			t.phase = phase;
 			t.position = position;
-			t.tapCount = 1;
-			t.deltaPosition = phase == TouchPhase.Began ? Vector2.zero : position - s_vecLastTouch;
 			s_pendingTouch = t;
 		}
 
@@ -96,10 +83,7 @@ namespace UnityEngine
 		{
 			s_touches = s_pendingTouch.HasValue ? new Touch[] { s_pendingTouch.Value } : new Touch[0];
 			if (s_pendingTouch.HasValue)
-			{
-				s_vecLastTouch = s_pendingTouch.Value.position;
-				s_vecMouse = new Vector3(s_vecLastTouch.x, s_vecLastTouch.y, 0f);
-			}
+				s_vecMouse = s_pendingTouch.Value.position;
 			s_pendingTouch = null;
 			s_bEscape = s_bPendingEscape;
 			s_bPendingEscape = false;
@@ -117,7 +101,6 @@ namespace UnityEngine
 			s_pendingTouch = null;
 			s_bPendingEscape = false;
 			s_vecMouse = Vector3.zero;
-			s_vecLastTouch = Vector2.zero;
 		}
 	}
 
@@ -127,13 +110,7 @@ namespace UnityEngine
 		public static int height { get { return 1920; } }
 	}
 
-	public enum SystemLanguage
-	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
-		Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean,
-		Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish,
-		Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
-	}
+	public enum SystemLanguage { English = 10, Japanese = 22, Korean = 23 }
 
 	public static class Application
 	{
@@ -141,7 +118,7 @@ namespace UnityEngine
 
 		public static string persistentDataPath
 		{
-			get { return s_strDataPath ?? Path.Combine(Directory.GetCurrentDirectory(), "save"); }
+			get { return s_strDataPath; }
 			internal set { s_strDataPath = value; }
 		}
 
@@ -158,8 +135,6 @@ namespace UnityEngine
 				return SystemLanguage.English;
 			}
 		}
-
-		public static string loadedLevelName { get { return Engine.s_strScene; } }
 
 		public static void LoadLevel(string name) { Engine.RequestScene(name); }
 		public static AsyncOperation LoadLevelAsync(string name) { return Engine.RequestScene(name); }
@@ -190,16 +165,6 @@ namespace UnityEngine
 
 		private static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
 
-		private static Store Data
-		{
-			get
-			{
-				if (s_store == null)
-					Load();
-				return s_store;
-			}
-		}
-
 		internal static void Load()
 		{
 			s_store = File.Exists(FilePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(FilePath)) : new Store();
@@ -207,37 +172,36 @@ namespace UnityEngine
 
 		private static void Write()
 		{
-			Directory.CreateDirectory(Application.persistentDataPath);
 			File.WriteAllText(FilePath, JsonSerializer.Serialize(s_store));
 		}
 
 		private static void RemoveKey(string key)
 		{
-			Data.Ints.Remove(key);
-			Data.Strings.Remove(key);
+			s_store.Ints.Remove(key);
+			s_store.Strings.Remove(key);
 		}
 
 		public static int GetInt(string key, int defaultValue = 0)
 		{
 			int v;
-			return Data.Ints.TryGetValue(key, out v) ? v : defaultValue;
+			return s_store.Ints.TryGetValue(key, out v) ? v : defaultValue;
 		}
 		public static void SetInt(string key, int value)
 		{
 			RemoveKey(key);
-			Data.Ints[key] = value;
+			s_store.Ints[key] = value;
 			Write();
 		}
 
 		public static string GetString(string key, string defaultValue = "")
 		{
 			string v;
-			return Data.Strings.TryGetValue(key, out v) ? v : defaultValue;
+			return s_store.Strings.TryGetValue(key, out v) ? v : defaultValue;
 		}
 		public static void SetString(string key, string value)
 		{
 			RemoveKey(key);
-			Data.Strings[key] = value;
+			s_store.Strings[key] = value;
 			Write();
 		}
 
@@ -268,11 +232,10 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 
 		// A registered prefab, a text asset from <ResourcesPath>/<path>.txt, a picture (a blank 100x100 placeholder when
-		// there is no file), or null. Fonts and audio clips exist only when a file does.
+		// there is no file), or null.
 		public static Object Load(string path, Type type)
 		{
 			if (type == typeof(Object) || type == typeof(GameObject))
@@ -287,36 +250,19 @@ namespace UnityEngine
 				return cached;
 			Object result = null;
 			string file;
-			if (type == typeof(Object) || type == typeof(TextAsset))
+			if (type == typeof(Object))
 			{
-				if ((file = FindFile(path, ".txt", ".json", ".bytes")) != null)
+				if ((file = FindFile(path, ".txt")) != null)
 					result = new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file));
-				else if (type == typeof(Object))
-					result = Load(path, typeof(Font)) ?? Load(path, typeof(AudioClip)) ?? Load(path, typeof(Texture2D));
 			}
-			else if (type == typeof(Sprite) || type == typeof(Texture2D))
+			else if (type == typeof(Sprite))
 			{
 				Texture2D tex = new Texture2D(100, 100);
 				if ((file = FindFile(path, ".png", ".jpg")) != null)
 					tex.LoadImage(File.ReadAllBytes(file));
-				else if (type == typeof(Texture2D))
-					tex = null;
-				if (tex != null)
-				{
-					tex.name = path;
-					result = type == typeof(Texture2D) ? (Object)tex : Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
-					result.name = path;
-				}
-			}
-			else if (type == typeof(Font))
-			{
-				if (FindFile(path, ".ttf", ".otf") != null)
-					result = new Font(path);
-			}
-			else if (type == typeof(AudioClip))
-			{
-				if (FindFile(path, ".wav", ".mp3", ".ogg") != null)
-					result = new AudioClip(path);
+				tex.name = path;
+				result = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+				result.name = path;
 			}
 			if (result != null)
 				s_dicCache[key] = result;
@@ -327,11 +273,7 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.Error.WriteLine(message == null ? "Null" : message.ToString()); }
-		public static void Log(object message, Object context) { Log(message); }
-		public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { Engine.LogException(exception, "script"); }
 	}
 }

@@ -7,7 +7,6 @@ using System.Linq;
 
 namespace UnityEngine.Advertisements {
 	public enum ShowResult {
-		Failed,
 		Skipped,
 		Finished,
 	}
@@ -27,21 +26,14 @@ namespace UnityEngine.Advertisements {
 			Debug.Log("Advertisement.Initialize " + gameId);
 		}
 
-		public static bool IsReady() {
-			return isInitialized;
-		}
-
 		public static bool IsReady(string placementId) {
 			return isInitialized;
 		}
 
 		// The ad ends at once: the callback runs before Show returns.
 		public static void Show(string placementId, ShowOptions showOptions) {
-			ShowResult result = isInitialized ? TestResult : ShowResult.Failed;
-			Debug.Log("Advertisement.Show " + placementId + ": " + result);
-			if (showOptions != null && showOptions.resultCallback != null) {
-				showOptions.resultCallback(result);
-			}
+			Debug.Log("Advertisement.Show " + placementId + ": " + TestResult);
+			showOptions.resultCallback(TestResult);
 		}
 	}
 }
@@ -53,7 +45,7 @@ namespace UnityEngine.Analytics {
 
 	public static class Analytics {
 		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData) {
-			string strData = eventData == null ? "" : string.Join(", ", eventData.Select(x => x.Key + "=" + x.Value));
+			string strData = string.Join(", ", eventData.Select(x => x.Key + "=" + x.Value));
 			Debug.Log("Analytics.CustomEvent " + customEventName + " {" + strData + "}");
 			return AnalyticsResult.Ok;
 		}

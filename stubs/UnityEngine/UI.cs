@@ -15,8 +15,6 @@ namespace UnityEngine.Events
 	{
 		internal List<Delegate> m_listListener = new List<Delegate>();
 
-		public void RemoveAllListeners() { m_listListener.Clear(); }
-
 		// A copy for Instantiate: listeners whose target is in the copied tree point at the copy.
 		internal UnityEventBase CloneRemapped(Func<object, object> remap)
 		{
@@ -34,7 +32,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { m_listListener.Add(call); }
-		public void RemoveListener(UnityAction call) { m_listListener.Remove(call); }
 
 		public void Invoke()
 		{
@@ -47,7 +44,6 @@ namespace UnityEngine.Events
 	public abstract class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { m_listListener.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { m_listListener.Remove(call); }
 
 		public void Invoke(T0 arg0)
 		{
@@ -66,16 +62,7 @@ namespace UnityEngine.EventSystems
 
 	public class BaseEventData { }
 
-	public class PointerEventData : BaseEventData
-	{
-		public Vector2 position { get; set; }
-	}
-
-	public enum EventTriggerType
-	{
-		PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected, Select,
-		Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel
-	}
+	public enum EventTriggerType { PointerClick = 4 }
 
 	public class EventTrigger : MonoBehaviour
 	{
@@ -107,10 +94,10 @@ namespace UnityEngine.EventSystems
 
 		internal bool HasClick { get { return triggers.Exists(e => e.eventID == EventTriggerType.PointerClick); } }
 
-		internal void Click(PointerEventData data)
+		internal void Click(BaseEventData data)
 		{
 			foreach (Entry e in triggers.ToArray())
-				if (e.eventID == EventTriggerType.PointerClick && e.callback != null)
+				if (e.eventID == EventTriggerType.PointerClick)
 					e.callback.Invoke(data);
 		}
 	}
@@ -147,44 +134,28 @@ namespace UnityEngine.UI
 			m_fFadeStart = Time.time;
 			m_fFadeDuration = duration;
 		}
-
-		public virtual void SetNativeSize() { }
 	}
 
-	public abstract class MaskableGraphic : Graphic { }
-
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
-
 		[SerializeField] private Sprite m_Sprite;
-		[SerializeField] private Type m_Type;
-		[SerializeField] private float m_FillAmount = 1f;
 
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-		public Type type { get { return m_Type; } set { m_Type = value; } }
-		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 
-		public override void SetNativeSize()
+		public void SetNativeSize()
 		{
 			if (m_Sprite != null)
 				rectTransform.sizeDelta = m_Sprite.rect.size;
 		}
 	}
 
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		[SerializeField] private string m_Text = "";
 		[SerializeField] private Font m_Font;
-		[SerializeField] private int m_FontSize = 14;
-		[SerializeField] private FontStyle m_FontStyle;
-		[SerializeField] private TextAnchor m_Alignment;
 
 		public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
 		public Font font { get { return m_Font; } set { m_Font = value; } }
-		public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
-		public FontStyle fontStyle { get { return m_FontStyle; } set { m_FontStyle = value; } }
-		public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; } }
 	}
 
 	public class Selectable : UIBehaviour

@@ -57,10 +57,7 @@ namespace VoxelBusters.NativePlugins.Internal
 			Console.WriteLine("Share: text \"{0}\"{1}{2}", sheet.Text,
 				sheet.URL == null ? "" : ", URL " + sheet.URL,
 				sheet.ImagePath == null ? "" : ", image " + sheet.ImagePath);
-			if (onCompletion != null)
-			{
-				onCompletion(eShareResult.CLOSED);
-			}
+			onCompletion(eShareResult.CLOSED);
 		}
 	}
 
