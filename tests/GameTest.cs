@@ -44,6 +44,23 @@ public abstract class GameTest : IDisposable
 		Assert.Null(Program.Command(strLine.Split(' ', StringSplitOptions.RemoveEmptyEntries), strLine));
 	}
 
+	// What the program prints while the command runs.
+	protected string Printed(string strLine)
+	{
+		TextWriter outOld = Console.Out;
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		try
+		{
+			Do(strLine);
+		}
+		finally
+		{
+			Console.SetOut(outOld);
+		}
+		return output.ToString();
+	}
+
 	protected static T Find<T>() where T : UnityEngine.Object
 	{
 		return UnityEngine.Object.FindObjectOfType<T>();

@@ -279,18 +279,7 @@ public class GameTests : GameTest
 		Assert.Equal(bTopTen ? 32 : 900, listHistory[0].nScore);
 		Assert.Equal(bTopTen ? "Rank 1" : "Rank 11", clsDialog.m_uiTextRank.text);
 
-		TextWriter outOld = Console.Out;
-		StringWriter outShare = new StringWriter();
-		Console.SetOut(outShare);
-		try
-		{
-			Do("tap Share");
-		}
-		finally
-		{
-			Console.SetOut(outOld);
-		}
-		Assert.Contains("The population of my town is 32 people", outShare.ToString());
+		Assert.Contains("The population of my town is 32 people", Printed("tap Share"));
 
 		Do("tap " + strButton);
 		Do("wait 2");

@@ -159,19 +159,9 @@ public class TitleTests : GameTest
 	public void ShareShowsTheSheetAndMoreGamesTheWebView()
 	{
 		Open("Main");
-		TextWriter outOld = Console.Out;
-		StringWriter output = new StringWriter();
-		Console.SetOut(output);
-		try
-		{
-			Do("tap Share");
-		}
-		finally
-		{
-			Console.SetOut(outOld);
-		}
-		Assert.Contains("Share: text \"My Little Town!!", output.ToString());
-		Assert.Contains("URL http://share.example/MLT/FB/MLT_fb.html", output.ToString());
+		string strPrinted = Printed("tap Share");
+		Assert.Contains("Share: text \"My Little Town!!", strPrinted);
+		Assert.Contains("URL http://share.example/MLT/FB/MLT_fb.html", strPrinted);
 
 		Do("tap MoreGames");
 		Assert.Equal("http://cdn.example/MLT/CGP/cgp.html?lang=English&game=mylittletown", Find<WebView>().URL);
