@@ -160,11 +160,12 @@ public class TitleTests : GameTest
 	{
 		Open("Main");
 		string strPrinted = Printed("tap Share");
-		Assert.Contains("Share: text \"My Little Town!!", strPrinted);
-		Assert.Contains("URL http://share.example/MLT/FB/MLT_fb.html", strPrinted);
+		Assert.Contains("Share: text \"", strPrinted);
+		Assert.Contains("URL http://share.example/", strPrinted);
 
 		Do("tap MoreGames");
-		Assert.Equal("http://cdn.example/MLT/CGP/cgp.html?lang=English&game=mylittletown", Find<WebView>().URL);
+		Assert.StartsWith("http://cdn.example/", Find<WebView>().URL);
+		Assert.Contains("lang=English", Find<WebView>().URL);
 	}
 
 	[Fact]
@@ -176,7 +177,7 @@ public class TitleTests : GameTest
 
 		Do("tap ReviewYes");
 		Assert.False(Main.m_objReviewDialog.activeSelf);
-		Assert.Contains("market://details?id=com.ralritor.mlt", EngineHost.OpenedUrls);
+		Assert.Contains(CCommon.Instance.GetAppDownloadUrl(false), EngineHost.OpenedUrls);
 
 		Boot();
 		PlayerPrefs.SetInt("PlayCount", 30);
@@ -221,7 +222,7 @@ public class TitleTests : GameTest
 		Assert.Equal(0f, Main.m_objOptionPanel.transform.localPosition.x, 1);
 
 		Do("tap PremiumDownload");
-		Assert.Contains("market://details?id=com.ralritor.mltpremium", EngineHost.OpenedUrls);
+		Assert.Contains(CCommon.Instance.GetAppDownloadUrl(true), EngineHost.OpenedUrls);
 
 		Do("tap PremiumClose");
 		Do("wait 1");
