@@ -692,6 +692,7 @@ public class CGameManager : MonoBehaviour {
             int nTownPopuration = GetTotalScorePoint();
 			m_objTownLevelUp.SetActive(true);
 			m_objTownLevelUp.GetComponent<CTownLevelupDialog>().SetTownInfo(-1, nTownPopuration, 0, 0, CTypeDef.BonusType.None, 0);
+			CItemManager.Instance.UseItem();
 
 			yield return new WaitForSeconds(0.5f);
 

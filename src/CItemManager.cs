@@ -17,4 +17,10 @@ public class CItemManager : CSingleton<CItemManager> {
 	public bool IsHaveItem() {
 		return IsUnlimitedItem() || GetItemCount() > 0;
 	}
+
+	public void UseItem() {
+		if(IsUnlimitedItem() == false) {
+			PlayerPrefs.SetInt("LevelJumpItemCount", GetItemCount() - 1);
+		}
+	}
 }

@@ -361,11 +361,14 @@ public class GameTests : GameTest
 		Assert.Equal(2, Shuffles(clsGame));
 	}
 
-	[Fact]
-	public void HeldLevelJumpItemsStartTheRoundAsAPlannedCityWithTheSummedRewards()
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void HeldLevelJumpItemsStartTheRoundAsAPlannedCityWithTheSummedRewards(bool bUnlimited)
 	{
 		PlayerPrefs.SetInt("PlayCount", 3);
 		PlayerPrefs.SetInt("LevelJumpItemCount", 1);
+		PlayerPrefs.SetInt("LevelJumpItemUnlimited", bUnlimited ? 1 : 0);
 		History(150000);
 		Open("Game");
 		CGameManager clsGame = Find<CGameManager>();
@@ -386,5 +389,13 @@ public class GameTests : GameTest
 		Do("wait 2");
 		Assert.False(clsGame.m_objTownLevelUp.activeSelf);
 		Assert.Equal(1, Shuffles(clsGame));
+		Assert.Equal(bUnlimited ? 1 : 0, PlayerPrefs.GetInt("LevelJumpItemCount"));
+
+		// One item starts one level jump; the unlimited item starts every round as one.
+		Do("tap Pause");
+		Do("tap Retry");
+		Do("wait 2");
+		Assert.Equal(bUnlimited, clsGame.m_objTownLevelUp.activeSelf);
+		Assert.Equal(bUnlimited ? 1 : 0, PlayerPrefs.GetInt("LevelJumpItemCount"));
 	}
 }
