@@ -554,11 +554,12 @@ public class CGameManager : MonoBehaviour {
         CAnalyticsManager.Instance.UpdateEventData(CAnalyticsManager.gamePlay);
         
         // Only top scores get a screenshot. CaptureImage also shows the game over dialog; other
-        // scores show it without a picture.
+        // scores show it, and share, without a picture.
         if(CHistoryManager.Instance.IsTopScore(m_nTotalScore)){
             StartCoroutine(CaptureImage(m_nTotalScore));
         }
         else {
+            m_strLastFilePath = string.Empty;
             ShowGameOver(null);
         }
     }

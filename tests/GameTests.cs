@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -279,15 +280,26 @@ public class GameTests : GameTest
 		Assert.Equal(bTopTen ? 32 : 900, listHistory[0].nScore);
 		Assert.Equal(bTopTen ? "Rank 1" : "Rank 11", clsDialog.m_uiTextRank.text);
 
-		Assert.Contains("The population of my town is 32 people", Printed("tap Share"));
+		string strShare = Printed("tap Share");
+		Assert.Contains("The population of my town is 32 people", strShare);
+		Assert.Equal(bTopTen, strShare.Contains(", image " + Path.Combine(m_strData, "Share.png")));
 
 		Do("tap " + strButton);
 		Do("wait 2");
 		Assert.Equal(strScene, EngineHost.CurrentScene);
 		if (strScene == "Game")
 		{
-			Assert.False(Find<CGameManager>().m_objGameOverDialog.activeSelf);
-			Assert.InRange(Find<CGameManager>().GetTotalScorePoint(), 10, 50);
+			Assert.False(clsGame.m_objGameOverDialog.activeSelf);
+			Assert.InRange(clsGame.GetTotalScorePoint(), 10, 50);
+
+			// The next round misses the ten best: it shares its own population and no picture.
+			History(900, 900, 900, 900, 900, 900, 900, 900, 900, 900);
+			clsGame.StartCoroutine((IEnumerator)Call(clsGame, "ProcessGameOver"));
+			Do("wait 8");
+			Assert.True(clsGame.m_objGameOverDialog.activeSelf);
+			strShare = Printed("tap Share");
+			Assert.Contains("The population of my town is " + clsGame.GetTotalScorePoint() + " people", strShare);
+			Assert.DoesNotContain("image", strShare);
 		}
 	}
 

@@ -56,7 +56,7 @@ namespace VoxelBusters.NativePlugins.Internal
 		{
 			Console.WriteLine("Share: text \"{0}\"{1}{2}", sheet.Text,
 				sheet.URL == null ? "" : ", URL " + sheet.URL,
-				sheet.ImagePath == null ? "" : ", image " + sheet.ImagePath);
+				string.IsNullOrEmpty(sheet.ImagePath) ? "" : ", image " + sheet.ImagePath);
 			onCompletion(eShareResult.CLOSED);
 		}
 	}
