@@ -304,9 +304,11 @@ public class TitleTests : GameTest
 	public void BackQuitsAndResumingRebuildsTheReminders()
 	{
 		Open("Main");
-		Do("pause");
-		Assert.Empty(NPBinding.NotificationService.ScheduledNotifications);
-		Do("resume");
+		Assert.Equal(3, NPBinding.NotificationService.ScheduledNotifications.Count);
+		Assert.Empty(Printed("pause"));
+		string strPrinted = Printed("resume");
+		Assert.StartsWith("Reminders: all cancelled", strPrinted);
+		Assert.Equal(3, strPrinted.Split("Reminder: \"It's been a while.").Length - 1);
 		Assert.Equal(3, NPBinding.NotificationService.ScheduledNotifications.Count);
 
 		Do("back");

@@ -64,7 +64,8 @@ namespace UnityEngine
 				SyncTree(child.m_gameObject);
 		}
 
-		// Brings a behaviour's callbacks in line with its state: Awake once when first active, OnEnable/OnDisable on change.
+		// Brings a behaviour's callbacks in line with its state: Awake (and OnApplicationPause(false), as the engine sends it
+		// while a behaviour initializes) once when first active, OnEnable/OnDisable on change.
 		internal static void SyncBehaviour(MonoBehaviour mb)
 		{
 			GameObject go = mb.m_gameObject;
@@ -75,6 +76,7 @@ namespace UnityEngine
 			{
 				mb.m_bAwoken = true;
 				Call(mb, "Awake");
+				Call(mb, "OnApplicationPause", false);
 				bActive = ActiveInHierarchy(go);
 			}
 			bool bWant = bActive && mb.enabled;

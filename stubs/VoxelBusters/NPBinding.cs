@@ -17,7 +17,7 @@ namespace VoxelBusters.NativePlugins.Internal
 {
 	public class NotificationService
 	{
-		// The pending local notifications, in the order they were scheduled.
+		// The pending local notifications, in the order they were scheduled; printed instead of shown.
 		public readonly List<CrossPlatformNotification> ScheduledNotifications = new List<CrossPlatformNotification>();
 		int m_nNextId = 1;
 
@@ -25,6 +25,7 @@ namespace VoxelBusters.NativePlugins.Internal
 		{
 			notification.ID = (m_nNextId++).ToString();
 			ScheduledNotifications.Add(notification);
+			Console.WriteLine("Reminder: \"{0}\" at {1:yyyy-MM-dd HH:mm}", notification.AlertBody, notification.FireDate);
 			return notification.ID;
 		}
 
@@ -35,6 +36,8 @@ namespace VoxelBusters.NativePlugins.Internal
 
 		public void CancelAllLocalNotification()
 		{
+			if (ScheduledNotifications.Count > 0)
+				Console.WriteLine("Reminders: all cancelled");
 			ScheduledNotifications.Clear();
 		}
 
