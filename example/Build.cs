@@ -33,11 +33,9 @@ namespace Example
 			return Obj(name, parent).AddComponent<T>();
 		}
 
-		public static Text Text(string name, GameObject parent, string text = "")
+		public static Text Text(string name, GameObject parent)
 		{
-			Text ui = Add<Text>(name, parent);
-			ui.text = text;
-			return ui;
+			return Add<Text>(name, parent);
 		}
 
 		public static Image Image(string name, GameObject parent, string spritePath = null)

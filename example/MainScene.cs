@@ -20,7 +20,6 @@ namespace Example
 		{
 			Camera cam = Build.Add<Camera>("Main Camera", null);
 			cam.tag = "MainCamera";
-			cam.orthographic = true;
 			cam.transform.position = new Vector3(0.0f, 0.0f, -10.0f);
 			return cam.gameObject;
 		}

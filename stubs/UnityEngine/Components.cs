@@ -74,7 +74,7 @@ namespace UnityEngine
 		[SerializeField] private Vector3 m_Center = Vector3.zero;
 		[SerializeField] private Vector3 m_Size = Vector3.one;
 
-		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+		public Vector3 center { get { return m_Center; } }
 		public Vector3 size { get { return m_Size; } set { m_Size = value; } }
 	}
 
@@ -118,10 +118,6 @@ namespace UnityEngine
 	{
 		internal const float PixelsPerUnit = 100f;
 
-		[SerializeField] private bool m_Orthographic = true;
-
-		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
-
 		// The active camera tagged MainCamera.
 		public static Camera main
 		{
@@ -145,7 +141,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 ScreenToWorldPoint(Vector3 position) { return ToWorld(transform.position, position); }
-		public Vector3 WorldToScreenPoint(Vector3 position) { return ToScreen(transform.position, position); }
 		public Ray ScreenPointToRay(Vector3 position) { return new Ray(ToWorld(transform.position, new Vector3(position.x, position.y, 0f))); }
 	}
 

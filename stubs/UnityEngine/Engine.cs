@@ -261,7 +261,6 @@ namespace UnityEngine
 			GameObject dst = new GameObject(src.name, src.m_transform is RectTransform);
 			dst.m_bActive = src.m_bActive;
 			dst.tag = src.tag;
-			dst.layer = src.layer;
 			map[src] = dst;
 			map[src.m_transform] = dst.m_transform;
 			pairs.Add(new KeyValuePair<Component, Component>(src.m_transform, dst.m_transform));

@@ -58,7 +58,6 @@ namespace UnityEngine
 
 		public override bool Equals(object o) { return o is Vector3 && this == (Vector3)o; }
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
-		public override string ToString() { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z); }
 	}
 
 	[Serializable]
@@ -91,7 +90,6 @@ namespace UnityEngine
 
 		public override bool Equals(object o) { return o is Color && this == (Color)o; }
 		public override int GetHashCode() { return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1); }
-		public override string ToString() { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
 	}
 
 	[Serializable]
@@ -105,8 +103,6 @@ namespace UnityEngine
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 
 		public Vector2 size { get { return new Vector2(width, height); } }
-
-		public override string ToString() { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height); }
 	}
 
 	[Serializable]
@@ -117,10 +113,8 @@ namespace UnityEngine
 
 		public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
 
-		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-		public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
-
-		public override string ToString() { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", m_Center, m_Extents); }
+		public Vector3 center { get { return m_Center; } }
+		public Vector3 size { get { return m_Extents * 2f; } }
 	}
 
 	public struct Ray
@@ -130,7 +124,7 @@ namespace UnityEngine
 		// Rays only go along z, into the screen.
 		public Ray(Vector3 origin) { m_Origin = origin; }
 
-		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
+		public Vector3 origin { get { return m_Origin; } }
 	}
 
 	public static class Mathf

@@ -62,7 +62,6 @@ namespace UnityEngine
 		private string m_strTag = "Untagged";
 
 		public string tag { get { return m_strTag; } set { m_strTag = value; } }
-		public int layer { get; set; }
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
@@ -235,7 +234,7 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		[SerializeField] private Vector3 m_LocalPosition = Vector3.zero;
 		[SerializeField] private Vector3 m_LocalScale = Vector3.one;
@@ -274,7 +273,7 @@ namespace UnityEngine
 			return new Vector3(b.x == 0f ? 0f : a.x / b.x, b.y == 0f ? 0f : a.y / b.y, b.z == 0f ? 0f : a.z / b.z);
 		}
 
-		public Transform parent { get { return m_parent; } set { SetParent(value); } }
+		public Transform parent { get { return m_parent; } }
 		public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
 
 		// Every caller keeps the world position.
@@ -295,8 +294,6 @@ namespace UnityEngine
 		}
 
 		public int childCount { get { return m_listChild.Count; } }
-
-		public IEnumerator GetEnumerator() { return new List<Transform>(m_listChild).GetEnumerator(); }
 	}
 
 	public sealed class RectTransform : Transform

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's ad, analytics and social services: an ad finishes as watched
 // unless a test's own call sets Advertisement.TestResult; the others print what would be sent via
-// Debug.Log and report done.
+// Debug.Log.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,15 +39,10 @@ namespace UnityEngine.Advertisements {
 }
 
 namespace UnityEngine.Analytics {
-	public enum AnalyticsResult {
-		Ok,
-	}
-
 	public static class Analytics {
-		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData) {
+		public static void CustomEvent(string customEventName, IDictionary<string, object> eventData) {
 			string strData = string.Join(", ", eventData.Select(x => x.Key + "=" + x.Value));
 			Debug.Log("Analytics.CustomEvent " + customEventName + " {" + strData + "}");
-			return AnalyticsResult.Ok;
 		}
 	}
 }
@@ -56,16 +51,10 @@ namespace UnityEngine {
 	public static class Social {
 		public static void ReportScore(long score, string board, Action<bool> callback) {
 			Debug.Log("Social.ReportScore " + board + ": " + score);
-			if (callback != null) {
-				callback(true);
-			}
 		}
 
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback) {
 			Debug.Log("Social.ReportProgress " + achievementID + ": " + progress);
-			if (callback != null) {
-				callback(true);
-			}
 		}
 	}
 }
