@@ -44,12 +44,14 @@ public abstract class GameTest : IDisposable
 		Assert.Null(Program.Command(strLine.Split(' ', StringSplitOptions.RemoveEmptyEntries), strLine));
 	}
 
-	// What the program prints while the command runs.
+	// What the program prints, and logs, while the command runs.
 	protected string Printed(string strLine)
 	{
 		TextWriter outOld = Console.Out;
+		TextWriter errOld = Console.Error;
 		StringWriter output = new StringWriter();
 		Console.SetOut(output);
+		Console.SetError(output);
 		try
 		{
 			Do(strLine);
@@ -57,8 +59,68 @@ public abstract class GameTest : IDisposable
 		finally
 		{
 			Console.SetOut(outOld);
+			Console.SetError(errOld);
 		}
 		return output.ToString();
+	}
+
+	// Screen x of columns 0..5 and y of rows 0..5; a drop ends 160 px below its cell.
+	static readonly int[] CELL_X = { 133, 296, 459, 621, 784, 947 };
+	static readonly int[] CELL_Y = { 1344, 1181, 1018, 856, 693, 530 };
+
+	// The command that drops a queued single block on cell (nX, nY), as a player would.
+	protected static string Drop(int nGroup, int nX, int nY)
+	{
+		return string.Format("drag {0} 260 {1} {2}", nGroup == 1 ? 320 : 760, CELL_X[nX], CELL_Y[nY] - 160);
+	}
+
+	// Saves a round as the game saves it, for PlayCount 3, and resumes it in the Game scene. The
+	// board's rows top to bottom, joined by '|': '.' off, '_' empty, '$' empty coin cell, a hex digit
+	// a green level. The queued groups as Blocks.
+	protected CGameManager Arrange(int nTownLevel, int nShuffles, string strBoard, string strGroup1 = "0", string strGroup2 = "0",
+		CBlockGroup.BlockType type1 = CBlockGroup.BlockType.Single, CBlockGroup.BlockType type2 = CBlockGroup.BlockType.Single)
+	{
+		string[] arrRow = strBoard.Split('|');
+		List<BlockInfo> listCell = new List<BlockInfo>();
+		for (int y = 0; y < 6; y++)
+			for (int x = 0; x < 6; x++)
+			{
+				char c = arrRow[y][x];
+				int nLevel = Uri.IsHexDigit(c) ? Convert.ToInt32(c.ToString(), 16) : -1;
+				listCell.Add(new BlockInfo(new AXIS(x, y), c != '.', nLevel, nLevel >= 0 ? CBlock.Property.Green : CBlock.Property.NA, c == '$'));
+			}
+		PlayerPrefs.SetInt("PlayCount", 3);
+		CPlayBackup.Instance.SaveBackup(nTownLevel, nShuffles, false, listCell);
+		CPlayBackup.Instance.SaveGroupBackup(1, type1, Blocks(strGroup1));
+		CPlayBackup.Instance.SaveGroupBackup(2, type2, Blocks(strGroup2));
+		Open("Game");
+		return Find<CGameManager>();
+	}
+
+	// A queued group's blocks, one char a block: a hex level, or R, C, X for a row, column or cross
+	// item (saved as the game saves items, at level 0).
+	protected static List<BlockInfo> Blocks(string strCells)
+	{
+		List<BlockInfo> listBlock = new List<BlockInfo>();
+		foreach (char c in strCells)
+		{
+			int nItem = "RCX".IndexOf(c);
+			listBlock.Add(new BlockInfo(new AXIS(0, 0), true, nItem >= 0 ? 0 : Convert.ToInt32(c.ToString(), 16), nItem >= 0 ? CBlock.Property.ItemRow + nItem : CBlock.Property.Green, false));
+		}
+		return listBlock;
+	}
+
+	// The board in Arrange's notation.
+	protected static string Board(CGameManager clsGame)
+	{
+		string[] arrRow = new string[6];
+		for (int y = 0; y < 6; y++)
+			for (int x = 0; x < 6; x++)
+			{
+				CBlock clsBlock = clsGame.GetBlock(x, y);
+				arrRow[y] += !clsBlock.IsEnabled ? '.' : clsBlock.Level >= 0 ? clsBlock.Level.ToString("x")[0] : clsBlock.IsCoinBlock ? '$' : '_';
+			}
+		return string.Join("|", arrRow);
 	}
 
 	protected static T Find<T>() where T : UnityEngine.Object

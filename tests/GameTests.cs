@@ -9,60 +9,11 @@ using Xunit;
 
 public class GameTests : GameTest
 {
-	// Screen x of columns 0..5 and y of rows 0..5; a drop ends 160 px below its cell.
-	static readonly int[] CELL_X = { 133, 296, 459, 621, 784, 947 };
-	static readonly int[] CELL_Y = { 1344, 1181, 1018, 856, 693, 530 };
-
-	static string Drop(int nGroup, int nX, int nY)
-	{
-		return string.Format("drag {0} 260 {1} {2}", nGroup == 1 ? 320 : 760, CELL_X[nX], CELL_Y[nY] - 160);
-	}
-
-	// A round saved as CPlayBackup keeps it, for PlayCount 3. Rows top to bottom: '.' off, '_' empty,
-	// 'c' empty coin cell, a digit a green level. Each queued group is one block: a digit is a green
-	// level; R, C, X a row, column, cross item (saved as the game saves items, at level 0).
-	static void Arrange(int nTownLevel, int nShuffles, string strGroups, params string[] rows)
-	{
-		PlayerPrefs.SetInt("PlayCount", 3);
-		List<string> listCell = new List<string>();
-		for (int y = 0; y < rows.Length; y++)
-			for (int x = 0; x < rows[y].Length; x++)
-				if (rows[y][x] != '.')
-				{
-					int nLevel = char.IsDigit(rows[y][x]) ? rows[y][x] - '0' : -1;
-					listCell.Add(string.Format("{0},{1},1,{2},{3},{4}", x, y, nLevel, nLevel < 0 ? -1 : 2, rows[y][x] == 'c' ? 1 : 0));
-				}
-		PlayerPrefs.SetString("Backup", string.Join(";", listCell));
-		PlayerPrefs.SetInt("BackupTownLevel", nTownLevel);
-		PlayerPrefs.SetInt("BackupShuffleCount", nShuffles);
-		for (int i = 0; i < 2; i++)
-		{
-			int nItem = "RCX".IndexOf(strGroups[i]);
-			PlayerPrefs.SetInt("BackupGroup" + (i + 1) + "Type", 0);
-			PlayerPrefs.SetString("BackupGroup" + (i + 1), nItem < 0 ? "0,0,1," + strGroups[i] + ",2,0" : "0,0,1,0," + (nItem + 3) + ",0");
-		}
-	}
-
 	static void History(params int[] scores)
 	{
 		for (int i = 0; i < scores.Length; i++)
 			PlayerPrefs.SetString("History_" + i, scores[i] + "|0|1|Rank_x.png");
 		PlayerPrefs.SetInt("HistoryCount", scores.Length);
-	}
-
-	static string Levels(CGameManager clsGame)
-	{
-		string str = "";
-		for (int y = 0; y < 6; y++)
-		{
-			for (int x = 0; x < 6; x++)
-			{
-				CBlock clsBlock = clsGame.GetBlock(x, y);
-				str += !clsBlock.IsEnabled ? '.' : clsBlock.Level < 0 ? (clsBlock.IsCoinBlock ? 'c' : '_') : (char)('0' + clsBlock.Level);
-			}
-			str += "|";
-		}
-		return str;
 	}
 
 	static string Group(CBlockGroup clsGroup)
@@ -91,29 +42,24 @@ public class GameTests : GameTest
 		// Off the hand's cell: the group goes back.
 		Do(Drop(1, 1, 2));
 		Assert.True(Find<CGameManager>().GetBlock(1, 2).IsEmpty);
-		foreach (string strDrop in new[] { Drop(1, 2, 3), Drop(2, 3, 3), Drop(1, 3, 4), Drop(2, 2, 3), Drop(1, 3, 3) })
+		// Round 0 ends with a level 3 at (3, 3), round 1 with a level 5 at (3, 5).
+		string[][] arrDrops = {
+			new[] { Drop(1, 2, 3), Drop(2, 3, 3), Drop(1, 3, 4), Drop(2, 2, 3), Drop(1, 3, 3) },
+			new[] { Drop(1, 1, 5), Drop(2, 5, 3), Drop(1, 2, 2), Drop(2, 1, 5), Drop(1, 0, 5) } };
+		for (int nRound = 0; nRound < 2; nRound++)
 		{
-			Do(strDrop);
+			Assert.Contains("img_hand", EngineHost.ScreenPrint());
+			foreach (string strDrop in arrDrops[nRound])
+			{
+				Do(strDrop);
+				Do("wait 3");
+			}
+			Assert.Equal(3 + 2 * nRound, Find<CGameManager>().GetBlock(3, 3 + 2 * nRound).Level);
+			Do("wait 5");
+			Assert.Equal(nRound + 1, PlayerPrefs.GetInt("PlayCount"));
+			Do("tap Retry");
 			Do("wait 2");
 		}
-		Assert.Equal(3, Find<CGameManager>().GetBlock(3, 3).Level);
-		Do("wait 5");
-		Assert.Equal(1, PlayerPrefs.GetInt("PlayCount"));
-
-		Do("tap Retry");
-		Do("wait 2");
-		Assert.Contains("img_hand", EngineHost.ScreenPrint());
-		foreach (string strDrop in new[] { Drop(1, 1, 5), Drop(2, 5, 3), Drop(1, 2, 2), Drop(2, 1, 5), Drop(1, 0, 5) })
-		{
-			Do(strDrop);
-			Do("wait 3");
-		}
-		Assert.Equal(5, Find<CGameManager>().GetBlock(3, 5).Level);
-		Do("wait 5");
-		Assert.Equal(2, PlayerPrefs.GetInt("PlayCount"));
-
-		Do("tap Retry");
-		Do("wait 2");
 		CGameManager clsGame = Find<CGameManager>();
 		Assert.True(clsGame.m_objEndTutorialDialog.activeSelf);
 		Assert.DoesNotContain("img_hand", EngineHost.ScreenPrint());
@@ -129,22 +75,14 @@ public class GameTests : GameTest
 	public void DropsMergeEqualNeighboursInCombosAndChainsAndTheTownFollows()
 	{
 		History(1000, 100);
-		Arrange(0, 0, "00",
-			"......",
-			"..2...",
-			".0_0..",
-			"..3...",
-			"......",
-			"......");
-		Open("Game");
-		CGameManager clsGame = Find<CGameManager>();
+		CGameManager clsGame = Arrange(0, 0, "......|..2...|.0_0..|..3...|......|......");
 		Assert.Equal(40, clsGame.GetTotalScorePoint());
 		Assert.Equal("Rank 2", TextOf(clsGame.m_uiBestText));
 		Assert.Contains("Building_2_1", EngineHost.ScreenPrint());
 
 		Do(Drop(1, 2, 2));
 		Do("wait 4");
-		Assert.Equal("......|.._...|._4_..|.._...|......|......|", Levels(clsGame));
+		Assert.Equal("......|.._...|._4_..|.._...|......|......", Board(clsGame));
 		Assert.Equal(130, clsGame.GetTotalScorePoint());
 		Assert.Equal("Best", TextOf(clsGame.m_uiBestText));
 		Assert.Equal("1,000", TextOf(clsGame.m_objScoreBoard.GetComponent<CScoreBoard>().m_objBestScore));
@@ -156,18 +94,10 @@ public class GameTests : GameTest
 	[Fact]
 	public void ACrossItemPushesBlocksApartAndACoinCellPaysTheBlockLandingOnIt()
 	{
-		Arrange(0, 0, "X0",
-			".._...",
-			"..4...",
-			"_1__3c",
-			".._...",
-			"..2...",
-			".._...");
-		Open("Game");
-		CGameManager clsGame = Find<CGameManager>();
+		CGameManager clsGame = Arrange(0, 0, ".._...|..4...|_1__3$|.._...|..2...|.._...", "X");
 		Do(Drop(1, 2, 2));
 		Do("wait 3");
-		Assert.Equal("..4...|.._...|1____3|.._...|.._...|..2...|", Levels(clsGame));
+		Assert.Equal("..4...|.._...|1____3|.._...|.._...|..2...", Board(clsGame));
 		Assert.Equal(8, PlayerPrefs.GetInt("Coin"));
 		Assert.False(Field<bool>(clsGame, "m_bExistCoinBlock"));
 	}
@@ -175,15 +105,7 @@ public class GameTests : GameTest
 	[Fact]
 	public void ATownLevelUpGrowsTheFieldGivesItsShuffleAndTheWatchedAdBonus()
 	{
-		Arrange(2, 0, "60",
-			"......",
-			".____.",
-			"._6__.",
-			".____.",
-			".___..",
-			"......");
-		Open("Game");
-		CGameManager clsGame = Find<CGameManager>();
+		CGameManager clsGame = Arrange(2, 0, "......|.____.|._6__.|.____.|.___..|......", "6");
 		CTownLevelupDialog clsDialog = clsGame.m_objTownLevelUp.GetComponent<CTownLevelupDialog>();
 		// This seed rolls the coin bonus for the ad.
 		UnityEngine.Random.InitState(2);
@@ -213,15 +135,7 @@ public class GameTests : GameTest
 	[Fact]
 	public void ShuffleRerollsBothGroupsThenOffersAnAdForTwoAfterTheAlertAndItsTutorial()
 	{
-		Arrange(1, 1, "54",
-			"......",
-			"......",
-			"..3__.",
-			"......",
-			"......",
-			"......");
-		Open("Game");
-		CGameManager clsGame = Find<CGameManager>();
+		CGameManager clsGame = Arrange(1, 1, "......|......|..3__.|......|......|......", "5", "4");
 		// One cell left that no queued block can merge into.
 		Do(Drop(1, 4, 2));
 		Do("wait 1");
@@ -255,15 +169,7 @@ public class GameTests : GameTest
 	{
 		if (!bTopTen)
 			History(900, 900, 900, 900, 900, 900, 900, 900, 900, 900);
-		Arrange(0, 0, "00",
-			"......",
-			"......",
-			"..3_..",
-			"......",
-			"......",
-			"......");
-		Open("Game");
-		CGameManager clsGame = Find<CGameManager>();
+		CGameManager clsGame = Arrange(0, 0, "......|......|..3_..|......|......|......");
 		CGameOverDialog clsDialog = clsGame.m_objGameOverDialog.GetComponent<CGameOverDialog>();
 		Do(Drop(1, 3, 2));
 		Do("wait 1.5");
@@ -306,15 +212,7 @@ public class GameTests : GameTest
 	[Fact]
 	public void PauseByButtonOrBackTogglesSoundRetriesAndGoesHome()
 	{
-		Arrange(0, 0, "00",
-			"......",
-			".____.",
-			"._4__.",
-			".____.",
-			"......",
-			"......");
-		Open("Game");
-		CGameManager clsGame = Find<CGameManager>();
+		CGameManager clsGame = Arrange(0, 0, "......|.____.|._4__.|.____.|......|......");
 		Do("tap Pause");
 		Assert.True(clsGame.m_objOptionDialog.activeSelf);
 		Do(Drop(1, 3, 2));
@@ -345,29 +243,21 @@ public class GameTests : GameTest
 	[Fact]
 	public void LeavingMidRoundAndComingBackRestoresBoardGroupsTownLevelAndShuffles()
 	{
-		Arrange(3, 0, "10",
-			"......",
-			".____.",
-			"._6__.",
-			".__5_.",
-			".____.",
-			"......");
-		Open("Game");
-		CGameManager clsGame = Find<CGameManager>();
+		CGameManager clsGame = Arrange(3, 0, "......|.____.|._6__.|.__5_.|.____.|......", "1");
 		Do(Drop(1, 1, 1));
 		Do("wait 1");
 		// With none left, the shuffle ad gives two.
 		Do("tap Shuffle");
 		Do("wait 3");
 		Assert.Equal(2, Shuffles(clsGame));
-		string strBoard = Levels(clsGame);
+		string strBoard = Board(clsGame);
 		string strGroups = Group(clsGame.m_clsBlockGroupFirst) + "/" + Group(clsGame.m_clsBlockGroupSecond);
 		Assert.Equal(".1___.", strBoard.Substring(7, 6));
 
 		Boot();
 		Open("Game");
 		clsGame = Find<CGameManager>();
-		Assert.Equal(strBoard, Levels(clsGame));
+		Assert.Equal(strBoard, Board(clsGame));
 		Assert.Equal(strGroups, Group(clsGame.m_clsBlockGroupFirst) + "/" + Group(clsGame.m_clsBlockGroupSecond));
 		Assert.Equal(3, clsGame.GetTownLevel());
 		Assert.Equal(2, Shuffles(clsGame));

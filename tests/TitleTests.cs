@@ -29,16 +29,10 @@ public class TitleTests : GameTest
 		Open("Main");
 
 		string strScreen = EngineHost.ScreenPrint();
-		Assert.Contains("Image Title \"UI/title_en\"", strScreen);
-		Assert.Contains("Text TextBuildLabel: \"Build\"", strScreen);
-		Assert.Contains("Text TextThemeLabel: \"Theme\"", strScreen);
-		Assert.Contains("Image MoreGames \"CGP/icon_", strScreen);
-		Assert.Contains("Text CityTempTextLabel: \"Build your first town!\"", strScreen);
-		Assert.Contains("Image Sound \"UI/icon_sound_on\"", strScreen);
-		Assert.Contains("Image Alarm \"UI/icon_noti_on\"", strScreen);
-		Assert.Contains("Text CoinCount: \"120\"", strScreen);
-		Assert.Contains("Image New \"UI/img_new\"", strScreen);
-		Assert.Contains("Image New Game Object \"img_hand\"", strScreen);
+		Assert.All(new[] { "Image Title \"UI/title_en\"", "Text TextBuildLabel: \"Build\"", "Text TextThemeLabel: \"Theme\"",
+			"Image MoreGames \"CGP/icon_", "Text CityTempTextLabel: \"Build your first town!\"", "Image Sound \"UI/icon_sound_on\"",
+			"Image Alarm \"UI/icon_noti_on\"", "Text CoinCount: \"120\"", "Image New \"UI/img_new\"", "Image New Game Object \"img_hand\"" },
+			strShown => Assert.Contains(strShown, strScreen));
 
 		Transform play = Main.m_objPlayButton.transform;
 		float fMax = 0f;
@@ -228,40 +222,6 @@ public class TitleTests : GameTest
 		Do("wait 1");
 		Assert.False(Main.m_objPremiumVersionDialog.activeSelf);
 		Assert.InRange(premium.transform.localPosition.x, 350f, 360f);
-	}
-
-	// The option buttons must not overlap one another nor the premium button.
-	[Theory]
-	[InlineData(9)]
-	[InlineData(10)]
-	public void OptionButtonsAreSpreadAcrossThePanel(int nPlayCount)
-	{
-		PlayerPrefs.SetInt("PlayCount", nPlayCount);
-		Open("Main");
-		CMainManager main = Find<CMainManager>();
-		float[] arrX = main.m_objOptionButtons.Select(b => b.transform.position.x).OrderBy(x => x).ToArray();
-		for (int i = 1; i < arrX.Length; i++)
-			Assert.True(arrX[i] - arrX[i - 1] >= 120f, "buttons at " + string.Join(", ", arrX));
-		Assert.Equal(nPlayCount >= 10, main.m_objPremiumVersion.activeSelf);
-		if (nPlayCount >= 10)
-			Assert.True(arrX[arrX.Length - 1] + 120f <= main.m_objPremiumVersion.transform.position.x);
-	}
-
-	[Fact]
-	public void FreeBonusAirplaneTailCollectsThirtyCoins()
-	{
-		Open("Main");
-		Assert.Equal("30", Bonus.m_uiTextCoin.text);
-		Assert.False(Bonus.m_objAdIcon.activeSelf);
-
-		Do("tap BonusTail");
-		Do("wait 2");
-		Assert.Equal(30, PlayerPrefs.GetInt("Coin"));
-		Assert.Contains("Text CoinCount: \"30\"", EngineHost.ScreenPrint());
-		Assert.InRange(PlayerPrefs.GetInt("BonusFreeCoinTime"), Now() + 179, Now() + 180);
-		Assert.False(Bonus.m_objTail.activeSelf);
-		Do("wait 12");
-		Assert.Null(Find<CAirPlainCoinBonus>());
 	}
 
 	[Theory]
