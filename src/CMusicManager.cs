@@ -25,10 +25,12 @@ public class CMusicManager : MonoBehaviour {
                     GameObject obj = new GameObject();
                     obj.name = "Music Manager";
                     g_Instance = obj.AddComponent<CMusicManager> ();
-                    // The audio sources are only created on this path; a CMusicManager already
-                    // placed in a scene leaves them null.
-                    m_asBgm = obj.AddComponent<AudioSource>();
-					m_asEffect = obj.AddComponent<AudioSource>();
+                }
+                // A CMusicManager already placed in a scene gets its audio sources here too.
+                if (m_asBgm == null)
+                {
+                    m_asBgm = g_Instance.gameObject.AddComponent<AudioSource>();
+					m_asEffect = g_Instance.gameObject.AddComponent<AudioSource>();
                 }
             }
             return g_Instance;

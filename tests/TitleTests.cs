@@ -103,10 +103,14 @@ public class TitleTests : GameTest
 		Assert.Equal(strScene, EngineHost.CurrentScene);
 	}
 
-	[Fact]
-	public void SoundAndRemindersSwitchOffAndOn()
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void SoundAndRemindersSwitchOffAndOn(bool bMusicManagerInScene)
 	{
 		PlayerPrefs.SetInt("BonusFreeCoinTime", Now() + 60);
+		if (bMusicManagerInScene)
+			new GameObject("Music Manager").AddComponent<CMusicManager>();
 		Open("Main");
 
 		Do("tap Sound");
