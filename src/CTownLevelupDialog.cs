@@ -134,9 +134,10 @@ public class CTownLevelupDialog : MonoBehaviour {
 	public void SetAdBonusInfo(CTypeDef.BonusType bonusType, int nCount = 0){
 		m_nAdBonusType = bonusType;
 		m_nAdBonusCount = nCount;
-		// A zero count hides the bonus panel and leaves the ad button and its pulse as they were.
+		// A zero count hides the bonus panel and the ad button of an earlier showing.
 		if (nCount == 0) {
 			m_objBonusInfo.SetActive (false);
+			m_objAdButton.SetActive (false);
 			return;
 		}
 

@@ -133,6 +133,27 @@ public class GameTests : GameTest
 	}
 
 	[Fact]
+	public void ALevelUpWithNoAdBonusOffersNoAdAfterOneWhoseAdWasPassedBy()
+	{
+		// A level 8 block makes a level 5 town: level 4 (shuffle ad bonus) opens first.
+		CGameManager clsGame = Arrange(3, 0, "......|.____.|._8__.|.____.|.____.|......", "1", "1");
+		CTownLevelupDialog clsDialog = clsGame.m_objTownLevelUp.GetComponent<CTownLevelupDialog>();
+		Do("wait 2");
+		Assert.True(clsDialog.m_objAdButton.activeSelf);
+		Do("tap TapToContinue");
+		Do("wait 2");
+		Assert.Equal(4, clsGame.GetTownLevel());
+
+		// This seed rolls no coin bonus for level 5.
+		UnityEngine.Random.InitState(1);
+		Do(Drop(1, 1, 1));
+		Do("wait 3");
+		Assert.Equal("TINY TOWN", clsDialog.m_uiTextTownName.text);
+		Assert.False(clsDialog.m_objBonusInfo.activeSelf);
+		Assert.False(clsDialog.m_objAdButton.activeSelf);
+	}
+
+	[Fact]
 	public void ShuffleRerollsBothGroupsThenOffersAnAdForTwoAfterTheAlertAndItsTutorial()
 	{
 		CGameManager clsGame = Arrange(1, 1, "......|......|..3__.|......|......|......", "5", "4");
