@@ -2738,11 +2738,11 @@ public class CGameManager : MonoBehaviour {
         yield return new WaitForEndOfFrame();
 
         // Sizes are scaled from a 1920-pixel-high layout. For example, a 1280-high screen gives a
-        // 314-pixel strip and a 720-pixel sprite width.
+        // 314-pixel strip and a 720-pixel sprite width; a screen narrower than that keeps its width.
         float fRatio = (float)Screen.height / 1920f;
         int nY = (int)(472f * fRatio);
         int nX = Screen.width;
-        int nOrginX = (int)(1080f * fRatio);
+        int nOrginX = Mathf.Min((int)(1080f * fRatio), nX);
         string strFilename = string.Format("Main_Rank_{0}.png", m_nPlayCount);
         string strFilepath = string.Format(Application.persistentDataPath + "/" + strFilename);
         CaptureToFile(nX, nY, strFilepath);

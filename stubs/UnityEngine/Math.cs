@@ -131,6 +131,7 @@ namespace UnityEngine
 	{
 		public static int Abs(int n) { return Math.Abs(n); }
 		public static int Max(int a, int b) { return a > b ? a : b; }
+		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static float Clamp(float v, float min, float max) { return v < min ? min : (v > max ? max : v); }
 		public static float Clamp01(float v) { return Clamp(v, 0f, 1f); }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
