@@ -20,15 +20,17 @@ public class CCommon  {
 	/// century change.
 	/// </summary>
 	public int GetShortCurrentTime() {
-		int nCurrentShortTime = (DateTime.Now.Year%100) * 60 * 24 * 365
-							   + DateTime.Now.DayOfYear * 60 * 24 + DateTime.Now.Hour * 60 + DateTime.Now.Minute;
+		DateTime dtNow = DateTime.Now;
+		int nCurrentShortTime = (dtNow.Year%100) * 60 * 24 * 365
+							   + dtNow.DayOfYear * 60 * 24 + dtNow.Hour * 60 + dtNow.Minute;
 		return nCurrentShortTime;
 	}
 
 	public long GetCurrentTime() {
 		// Same packing as above in seconds. The multiplication runs in int before being widened to
 		// long.
-		long lCurrentTime = ((DateTime.Now.Year%100) * 60 * 24 * 365 + DateTime.Now.DayOfYear * 60 * 24 + DateTime.Now.Hour * 60 + DateTime.Now.Minute) * 60 + DateTime.Now.Second;
+		DateTime dtNow = DateTime.Now;
+		long lCurrentTime = ((dtNow.Year%100) * 60 * 24 * 365 + dtNow.DayOfYear * 60 * 24 + dtNow.Hour * 60 + dtNow.Minute) * 60 + dtNow.Second;
 		return lCurrentTime;
 	}
 

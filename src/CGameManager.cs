@@ -332,6 +332,9 @@ public class CGameManager : MonoBehaviour {
 				else if(CHistoryManager.Instance.GetBestScore() < 50000 && UnityEngine.Random.Range(0, 100) < 33) {
 					m_nNewbieHandicapCount = UnityEngine.Random.Range(1, 6);
 				}
+				else {
+					m_nNewbieHandicapCount = 0;
+				}
 
 				// Fortune handicap odds: 2% give 7, 5% give 4, 8% give 3, 10% give 2, 25% give 1
 				// and 50% give 0.
@@ -547,7 +550,7 @@ public class CGameManager : MonoBehaviour {
 
         // analytics
         CAnalyticsManager.Instance.PrepareEventData("gamePlay");
-        if(m_nPlayCount < 10 || m_nPlayCount / 10 == 0) {
+        if(m_nPlayCount < 10 || m_nPlayCount % 10 == 0) {
             CAnalyticsManager.Instance.SetEventData(CAnalyticsManager.gamePlay, string.Format("playCount_{0}", m_nPlayCount));
         }
         CAnalyticsManager.Instance.SetEventData(CAnalyticsManager.gamePlay, string.Format("townLevel_{0}", m_nTownLevel));
@@ -747,9 +750,8 @@ public class CGameManager : MonoBehaviour {
 				for(int i = 1 ; i <= nTownLevel ; i++) {
 					nBonusShuffle += GetBonusShuffleCountAtLevel(i);
 
-					// Levels with a field ad bonus are reported as a shuffle bonus here, and their
-					// counts are summed.
-					if(GetTownAdBonusTypeAtLevel(i) == CTypeDef.BonusType.Field) {
+					// The shuffle ad bonuses of the crossed levels are summed.
+					if(GetTownAdBonusTypeAtLevel(i) == CTypeDef.BonusType.Shuffle) {
 						bonusType = CTypeDef.BonusType.Shuffle;
 						nBonusCount += GetTownAdBonusCountAtLevel(i);
 					}
@@ -2714,6 +2716,7 @@ public class CGameManager : MonoBehaviour {
 
 		SaveTextureToFile(texMainImage, strFilepath);
 
+		Destroy(texMainImage);
 		texMainImage = null;
 	}
 
@@ -2834,6 +2837,7 @@ public class CGameManager : MonoBehaviour {
 
 		SaveTextureToFile(texCaptureResult, strFilepath);
 
+        Destroy(texCaptureResult);
         texCaptureResult = null;
 	}
 

@@ -291,6 +291,10 @@ public class CMainManager : MonoBehaviour
 		LeanTween.moveLocalX (m_objPremiumVersion, GetPremiumButtonPosition (true).x - 4.0f, 0.5f);
 
 		yield return new WaitForSeconds (0.5f);
+		// The dialog opened during the slide-in has hidden the button: no wobble then.
+		if (m_objPremiumVersionDialog.activeSelf) {
+			yield break;
+		}
 		// Starts only after the 0.5 s slide-in so the two tweens on the same object don't fight.
 		m_nPremiumBtnTweenId = LeanTween.moveLocalX (m_objPremiumVersion, GetPremiumButtonPosition (true).x + 4.0f, 0.75f).id;
 		LeanTween.description (m_nPremiumBtnTweenId).setLoopPingPong ().setEase (LeanTweenType.easeInOutCubic);
@@ -298,6 +302,9 @@ public class CMainManager : MonoBehaviour
 
 	void HidePremiumButton()
 	{
+		// Stops a slide-in that is still running, so it can't pull the button back.
+		LeanTween.cancel (m_objOptionPanel);
+		LeanTween.cancel (m_objPremiumVersion);
 		LeanTween.moveLocalX (m_objOptionPanel, GetOptionPanelPosition(false).x, 0.3f);
 
 		// description() can return null if the wobble never started, for example when the dialog
@@ -776,9 +783,13 @@ public class CMainManager : MonoBehaviour
     /// </summary>
 	public void ShowOtherGame()
 	{
+		// Each call makes a new web view object, so the one of the previous call goes.
+		WebView webViewPrev = FindObjectOfType<WebView>();
+		if (webViewPrev != null) {
+			Destroy (webViewPrev.gameObject);
+		}
 		GameObject gameWebView = new GameObject ();
 		WebView webView = gameWebView.AddComponent<WebView>();
-		// The GameObject is never destroyed here; each call creates a new web view object.
 		gameWebView.SetActive (true);
 
 		webView.BackgroundColor = new Color(0.0f, 0.0f, 0.0f, 1.0f);

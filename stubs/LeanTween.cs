@@ -68,6 +68,12 @@ public static class LeanTween
 		return descr;
 	}
 
+	// Stops every tween of the object where it is, without its callbacks.
+	public static void cancel(GameObject obj)
+	{
+		s_listTween.ForEach(descr => descr.over |= descr.obj == obj);
+	}
+
 	// Null once the tween is over or cancelled.
 	public static LTDescr description(int id)
 	{

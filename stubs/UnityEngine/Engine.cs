@@ -378,7 +378,13 @@ namespace UnityEngine
 		{
 			if (Object.IsNull(obj))
 				return;
-			GameObject go = (GameObject)obj;
+			GameObject go = obj as GameObject;
+			// An asset, such as a texture, has no callbacks or children: it only becomes null.
+			if (go == null)
+			{
+				obj.m_bDestroyed = true;
+				return;
+			}
 			DestroyCallbacks(go);
 			if (go.m_transform.m_parent != null)
 				go.m_transform.m_parent.m_listChild.Remove(go.m_transform);
