@@ -71,7 +71,13 @@ public static class LeanTween
 	// Stops every tween of the object where it is, without its callbacks.
 	public static void cancel(GameObject obj)
 	{
-		s_listTween.ForEach(descr => descr.over |= descr.obj == obj);
+		foreach (LTDescr descr in s_listTween)
+		{
+			if (descr.obj == obj)
+			{
+				descr.over = true;
+			}
+		}
 	}
 
 	// Null once the tween is over or cancelled.
